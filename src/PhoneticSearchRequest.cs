@@ -1,0 +1,33 @@
+using System.Runtime.Serialization;
+
+namespace WcfLanlanixCart
+{
+    /// <summary>
+    /// Esquema de solicitud de busqueda fonetica
+    /// </summary>
+    [DataContract]
+    public class PhoneticSearchRequest
+    {
+        /// <summary>
+        /// Termino de busqueda
+        /// </summary>
+        [DataMember]
+        public string Argument { get; set; }
+        /// <summary>
+        /// ID de la categoria del producto
+        /// </summary> 
+        [DataMember]
+        public int IdProductCategory { get; set; }
+
+        /// <summary>
+        /// Número de página para mostrar
+        /// </summary>
+        [DataMember]
+        public int Page { get; set; }
+        /// <summary>
+        /// Número de elementos a mostrar por página
+        /// </summary>
+        [DataMember]
+        public int PageSize { get; set; }
+    }
+}
