@@ -1,0 +1,60 @@
+using BLEcommerce.Client.Address;
+using Lanlanix.DALCart;
+using Lanlanix.Shared.Request;
+using System.Globalization;
+using System.Linq;
+
+namespace Lanlanix.BLCart.Setting
+{
+    /// <summary>
+    /// Parámetros del carrito, leídos de la configuración general.
+    /// </summary>
+    public static class Settings
+    {
+        // Monto mínimo de compra para Express
+        public static decimal ExpressMinPurchaseAmount
+        {
+            get { return decimal.Parse(BLEcommerce.Config.Settings.getConfigValue("ExpressMinPurchaseAmount"), CultureInfo.InvariantCulture); }
+        }
+
+        // Tiendas que permiten retirar en tienda (ToGo) y no son franquicia
+        private static IQueryable<Lanlanix.BLCart.Shop.Shop> ValidToGoShops(LanlanixBaseCartEntities db)
+        {
+            return db.Shops.Where(s => s.IsActive && s.AllowToGo && !s.IsFranchise);
+        }
+
+        // JSON de las provincias con tiendas ToGo válidas; null si no hay
+        public static string GetProvincesWithValidToGoJSON()
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var shops = ValidToGoShops(db);
+                var list = db.AddressProvinces.Where(p => p.IsActive && shops.Any(s => s.IDAddressProvince == p.IDAddressProvince))
+                    .OrderBy(p => p.Name).ToList();
+                return list.Count == 0 ? null : ResponseObject.Serialize(list);
+            }
+        }
+
+        public static string GetCantonsByProvinceWithValidToGoJSON(int idProvince)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var shops = ValidToGoShops(db);
+                var list = db.AddressCantons.Where(c => c.IsActive && c.IDAddressProvince == idProvince && shops.Any(s => s.IDAddressCanton == c.IDAddressCanton))
+                    .OrderBy(c => c.Name).ToList();
+                return list.Count == 0 ? null : ResponseObject.Serialize(list);
+            }
+        }
+
+        public static string GetDistrictsByCantonWithValidToGoJSON(int idCanton)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var shops = ValidToGoShops(db);
+                var list = db.AddressDistricts.Where(d => d.IsActive && d.IDAddressCanton == idCanton && shops.Any(s => s.IDAddressDistrict == d.IDAddressDistrict))
+                    .OrderBy(d => d.Name).ToList();
+                return list.Count == 0 ? null : ResponseObject.Serialize(list);
+            }
+        }
+    }
+}

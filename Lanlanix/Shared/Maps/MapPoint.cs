@@ -1,0 +1,11 @@
+namespace Lanlanix.Shared.Maps
+{
+    /// <summary>
+    /// Punto geográfico de una dirección.
+    /// </summary>
+    public class MapPoint
+    {
+        public decimal Latitude { get; set; }
+        public decimal Longitude { get; set; }
+    }
+}

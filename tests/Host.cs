@@ -1,0 +1,50 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+
+namespace Lanlanix.Tests
+{
+    // Calls the services as a client does, at the base URL that run.sh gives.
+    static class Host
+    {
+        static readonly HttpClient client = new HttpClient { BaseAddress = new Uri(Environment.GetEnvironmentVariable("LANLANIX_BASE_URL") + "/") };
+
+        public static string GetText(string path)
+        {
+            return client.GetStringAsync(path).Result;
+        }
+
+        public static JObject Get(string path)
+        {
+            return JObject.Parse(GetText(path));
+        }
+
+        public static HttpResponseMessage Post(string path, string json)
+        {
+            return client.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result;
+        }
+
+        public static JObject PostJson(string path, string json)
+        {
+            return JObject.Parse(Post(path, json).Content.ReadAsStringAsync().Result);
+        }
+
+        // The payload of a ResponseObject, which the services send as a JSON text
+        public static JToken Payload(JObject response)
+        {
+            return JToken.Parse((string)response["Parameters"]);
+        }
+
+        public static string[] Names(JObject response, string member = "Name")
+        {
+            return Payload(response).Select(t => (string)t[member]).ToArray();
+        }
+
+        public static string Code(JObject response)
+        {
+            return (string)response["Messages"][0];
+        }
+    }
+}
