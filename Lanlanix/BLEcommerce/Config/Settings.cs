@@ -38,23 +38,23 @@ namespace BLEcommerce.Config
 
         public List<AddressProvince> GetActiveProvinces(bool filtered)
         {
-            return GetProvinces(filtered ? new int[0] : null);
+            return GetProvinces(filtered, null);
         }
 
         public List<AddressProvince> GetActiveProvincesByShopType(string shopType)
         {
-            return GetProvinces(ParseShopTypes(shopType));
+            return GetProvinces(true, ParseShopTypes(shopType));
         }
 
-        // Provincias activas; con shopTypes, solo las que tienen cobertura (un arreglo vacío = cualquier tipo)
-        private List<AddressProvince> GetProvinces(int[] shopTypes)
+        // Provincias activas; con covered, solo las que tienen cobertura de tiendas de esos tipos (null = todos)
+        private List<AddressProvince> GetProvinces(bool covered, int[] shopTypes)
         {
             using (var db = new LanlanixBaseCartEntities())
             {
                 var provinces = db.AddressProvinces.Where(p => p.IsActive);
-                if (shopTypes != null)
+                if (covered)
                 {
-                    var coverage = Coverage(db, shopTypes.Length == 0 ? null : shopTypes);
+                    var coverage = Coverage(db, shopTypes);
                     provinces = provinces.Where(p => coverage.Any(a => a.IDAddressProvince == p.IDAddressProvince));
                 }
                 return provinces.OrderBy(p => p.Name).ToList();
@@ -63,22 +63,22 @@ namespace BLEcommerce.Config
 
         public List<AddressCanton> GetCantonsByIDProvince(int idProvince, bool filtered)
         {
-            return GetCantons(idProvince, filtered ? new int[0] : null);
+            return GetCantons(idProvince, filtered, null);
         }
 
         public List<AddressCanton> GetCantonsByIDProvinceAndShopType(int idProvince, string shopTypes)
         {
-            return GetCantons(idProvince, ParseShopTypes(shopTypes));
+            return GetCantons(idProvince, true, ParseShopTypes(shopTypes));
         }
 
-        private List<AddressCanton> GetCantons(int idProvince, int[] shopTypes)
+        private List<AddressCanton> GetCantons(int idProvince, bool covered, int[] shopTypes)
         {
             using (var db = new LanlanixBaseCartEntities())
             {
                 var cantons = db.AddressCantons.Where(c => c.IsActive && c.IDAddressProvince == idProvince);
-                if (shopTypes != null)
+                if (covered)
                 {
-                    var coverage = Coverage(db, shopTypes.Length == 0 ? null : shopTypes);
+                    var coverage = Coverage(db, shopTypes);
                     cantons = cantons.Where(c => coverage.Any(a => a.IDAddressCanton == c.IDAddressCanton));
                 }
                 return cantons.OrderBy(c => c.Name).ToList();
