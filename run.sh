@@ -10,6 +10,7 @@ ROOT=$(pwd)
 # Ports and addresses: the one place they are set (src/Web.config holds the same database settings).
 HTTP_PORT=8080
 FASTCGI_PORT=9000
+STUBS_PORT=8091  # the stand-ins in stubs/; src/Web.config's DokkaUrl points at it
 DB_PORT=5432
 DB_NAME=lanlanix
 DB_USER=lanlanix
@@ -33,6 +34,7 @@ install() {
 
 build() {
   dotnet build src/WcfLanlanixCart.csproj -nologo -v q
+  dotnet build stubs/Stubs.csproj -nologo -v q
 }
 
 start_db() {
@@ -52,6 +54,18 @@ start_db() {
     pgsql "-c 'create database $DB_NAME owner $DB_USER'"
     touch "$RUN/db.new"
   fi
+}
+
+start_stubs() {
+  mkdir -p "$RUN"
+  setsid mono stubs/bin/Debug/net48/Stubs.exe $STUBS_PORT > "$RUN/stubs.log" 2>&1 < /dev/null &
+  echo $! > "$RUN/stubs.pid"
+  local up=no
+  for i in $(seq 20); do
+    curl -s -o /dev/null "http://127.0.0.1:$STUBS_PORT/dokka/combos?sku=x&shop=x&cart=x" && { up=yes; break; }
+    sleep 1
+  done
+  [ "$up" = yes ] || { echo "the stand-ins did not answer; see $RUN/stubs.log" >&2; exit 1; }
 }
 
 start_host() {
@@ -79,6 +93,7 @@ start() {
   install
   build
   start_db
+  start_stubs
   start_host
   echo "Lanlanix cart services: $BASE_URL (e.g. $BASE_URL/Setting.svc/GetActiveProvinces/)"
 }
@@ -87,6 +102,8 @@ stop() {
   [ -f "$RUN/nginx.conf" ] && nginx -c "$RUN/nginx.conf" -s stop 2>/dev/null || true
   [ -f "$RUN/host.pid" ] && kill -- -"$(cat "$RUN/host.pid")" 2>/dev/null || true
   rm -f "$RUN/host.pid"
+  [ -f "$RUN/stubs.pid" ] && kill -- -"$(cat "$RUN/stubs.pid")" 2>/dev/null || true
+  rm -f "$RUN/stubs.pid"
   if [ -f "$RUN/pg.started" ]; then
     pg_ctlcluster $(cat "$RUN/pg.cluster") stop || true
     rm -f "$RUN/pg.started"
@@ -103,6 +120,7 @@ case "${1:-}" in
     start_db
     pgsql "-c 'drop database if exists $DB_NAME with (force)'"
     start_db
+    start_stubs
     start_host
     status=0
     LANLANIX_BASE_URL=$BASE_URL dotnet test tests/Lanlanix.Tests.csproj -nologo || status=$?

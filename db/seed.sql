@@ -65,3 +65,97 @@ INSERT INTO "ImageFiles" ("IDImageType", "IDImageGroup", "Name", "URL", "SortOrd
  (1, 1, 'Tarjetas aceptadas', 'https://cdn.lanlanix.example/banners/tarjetas.jpg', 2, true),
  (1, 1, 'Promoción anterior', 'https://cdn.lanlanix.example/banners/anterior.jpg', 3, false),
  (1, 2, 'Bienvenida', 'https://cdn.lanlanix.example/banners/inicio.jpg', 1, true);
+
+-- Products. Settings of the product detail and of the user token.
+INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
+ ('AllowDokkaCombos', 'true'), ('AllowDetailCombos', 'true'), ('DefaultCombosShop', 'SJ01'),
+ ('SecurityTokenSource', 'APP'), ('UserSorceRequired', 'false'), ('UserTokenRequired', 'false'), ('UserTokenMinutes', '60');
+
+INSERT INTO "ProductCategories" ("IDProductCategory", "IDProductCategoryParent", "Name", "ImageURL", "SortOrder", "IsLanding", "IsActive") VALUES
+ (1, 0, 'Medicamentos', 'https://cdn.lanlanix.example/cat/medicamentos.jpg', 1, true, true),
+ (2, 0, 'Cuidado personal', 'https://cdn.lanlanix.example/cat/cuidado.jpg', 2, true, true),
+ (3, 0, 'Bebé', 'https://cdn.lanlanix.example/cat/bebe.jpg', 3, false, true),
+ (4, 0, 'Temporada', NULL, 4, true, false),
+ (11, 1, 'Analgésicos', NULL, 1, true, true), (12, 1, 'Vitaminas', NULL, 2, false, true), (13, 1, 'Antigripales', NULL, 3, false, false),
+ (21, 2, 'Cuidado del cabello', NULL, 1, false, true), (22, 2, 'Higiene bucal', NULL, 2, false, true),
+ (31, 3, 'Pañales y toallitas', NULL, 1, false, true);
+SELECT setval(pg_get_serial_sequence('"ProductCategories"', 'IDProductCategory'), 31);
+
+INSERT INTO "ProductBrands" ("IDProductBrand", "Name", "IsActive") VALUES
+ (1, 'Farmalab', true), (2, 'Bienestar', true), (3, 'Pequeñín', true), (4, 'Sonrisa', true), (5, 'Antigua', false);
+INSERT INTO "ProductTypes" ("IDProductType", "Name") VALUES (1, 'Medicamento'), (2, 'Cuidado personal'), (3, 'Bebé');
+INSERT INTO "Colors" ("IDColor", "Name", "HexCode", "IsActive") VALUES (1, 'Azul', '#1E40AF', true), (2, 'Rosado', '#EC4899', true), (3, 'Gris', '#6B7280', false);
+SELECT setval(pg_get_serial_sequence('"ProductBrands"', 'IDProductBrand'), 5);
+SELECT setval(pg_get_serial_sequence('"ProductTypes"', 'IDProductType'), 3);
+SELECT setval(pg_get_serial_sequence('"Colors"', 'IDColor'), 3);
+
+-- 1 and 2 share a molecule; 9 is inactive. Taxes are the tax rate in percent.
+INSERT INTO "Products" ("IDProduct", "SKU", "Name", "Description", "Link", "IDProductCategory", "IDProductBrand", "IDProductType", "IDColor",
+ "Molecule", "Tags", "ImageURL", "BasePrice", "Taxes", "Status", "IsFeatured", "IsFlashSale", "IsImpulse", "IsExchange",
+ "ExchangeQuantity", "ExchangePrice", "Views", "Sales") VALUES
+ (1, '1001', 'Acetaminofén 500 mg', 'Caja de 10 tabletas para el dolor y la fiebre', 'acetaminofen-500-mg', 11, 1, 1, NULL,
+  'Acetaminofén', 'dolor,fiebre', 'https://cdn.lanlanix.example/p/1001.jpg', 1200, 2, 'AC', true, false, true, false, 0, 0, 500, 300),
+ (2, '1002', 'Dolofín forte', 'Caja de 20 tabletas de acetaminofén', 'dolofin-forte', 11, 2, 1, NULL,
+  'Acetaminofén', 'dolor', 'https://cdn.lanlanix.example/p/1002.jpg', 2500, 2, 'AC', false, true, false, false, 0, 0, 800, 150),
+ (3, '1003', 'Ibuprofeno 400 mg', 'Caja de 20 tabletas', 'ibuprofeno-400-mg', 11, 1, 1, NULL,
+  'Ibuprofeno', 'dolor,inflamacion', 'https://cdn.lanlanix.example/p/1003.jpg', 1800, 2, 'AC', false, false, true, true, 2, 3000, 300, 400),
+ (4, '1004', 'Vitamina C 1000 mg', 'Frasco de 30 tabletas efervescentes', 'vitamina-c-1000', 12, 2, 1, NULL,
+  'Ácido ascórbico', 'defensas', 'https://cdn.lanlanix.example/p/1004.jpg', 4200, 13, 'AC', true, true, false, false, 0, 0, 900, 100),
+ (5, '1005', 'Champú anticaspa', 'Botella de 400 ml', 'champu-anticaspa', 21, 2, 2, NULL,
+  NULL, 'cabello', 'https://cdn.lanlanix.example/p/1005.jpg', 3900, 13, 'AC', true, false, false, false, 0, 0, 200, 250),
+ (6, '1006', 'Cepillo dental suave', 'Cepillo de cerdas suaves', 'cepillo-dental-suave', 22, 4, 2, 1,
+  NULL, 'bucal', 'https://cdn.lanlanix.example/p/1006.jpg', 1500, 13, 'AC', false, false, false, true, 3, 2000, 120, 90),
+ (7, '1007', 'Pañales etapa 3', 'Paquete de 40 pañales', 'panales-etapa-3', 31, 3, 3, NULL,
+  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1007.jpg', 9500, 13, 'AC', false, false, false, false, 0, 0, 650, 220),
+ (8, '1008', 'Toallitas húmedas', 'Paquete de 80 toallitas', 'toallitas-humedas', 31, 3, 3, NULL,
+  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1008.jpg', 2200, 13, 'AC', false, false, true, false, 0, 0, 100, 500),
+ (9, '1009', 'Jarabe para la tos', 'Frasco de 120 ml', 'jarabe-tos', 11, 1, 1, NULL,
+  'Dextrometorfano', 'tos', NULL, 3100, 2, 'IN', true, true, true, true, 2, 5000, 50, 10);
+SELECT setval(pg_get_serial_sequence('"Products"', 'IDProduct'), 9);
+
+-- Attribute types: 1 presentation, 2 colour, 3 size (c_SizeAttrId).
+INSERT INTO "ProductAttributes" ("IDProductAttribute", "IDProduct", "IDAttributeType", "AttributeName", "Value", "SKU", "Price", "IsActive") VALUES
+ (1, 1, 1, 'Presentación', 'Unidad', '100101', 150, true), (2, 1, 1, 'Presentación', 'Caja de 10', '100102', NULL, true),
+ (3, 6, 2, 'Color', 'Azul', '100601', NULL, true), (4, 6, 2, 'Color', 'Rosado', '100602', NULL, true), (5, 6, 2, 'Color', 'Gris', '100603', NULL, false),
+ (6, 7, 3, 'Talla', 'P', '100701', 9000, true), (7, 7, 3, 'Talla', 'M', '100702', NULL, true), (8, 7, 3, 'Talla', 'G', '100703', 9900, true);
+SELECT setval(pg_get_serial_sequence('"ProductAttributes"', 'IDProductAttribute'), 8);
+
+INSERT INTO "ProductShops" ("IDProduct", "IDShop", "Price", "Stock") VALUES
+ (1, 1, 1150, 40), (2, 1, 2500, 12), (3, 1, 1750, 30), (4, 1, 4200, 8), (5, 1, 3800, 15), (6, 1, 1500, 25), (7, 1, 9400, 10), (8, 1, 2200, 18),
+ (1, 2, 1250, 5), (3, 2, 1800, 0), (7, 2, 9600, 3),
+ (2, 3, 2450, 6), (4, 3, 4100, 2);
+
+-- Delivery methods: 1 to the door, 2 pick-up in the shop.
+INSERT INTO "ProductDeliveryMethods" ("IDProduct", "IDDeliveryMethod") VALUES
+ (1, 1), (2, 1), (3, 1), (4, 1), (5, 1), (6, 1), (7, 1), (8, 1), (1, 2), (2, 2), (3, 2), (4, 2);
+
+INSERT INTO "ImageFiles" ("IDImageType", "IDImageGroup", "IDProduct", "Name", "URL", "SortOrder", "IsActive") VALUES
+ (3, 0, 1, 'Acetaminofén frente', 'https://cdn.lanlanix.example/p/1001-1.jpg', 1, true),
+ (3, 0, 1, 'Acetaminofén reverso', 'https://cdn.lanlanix.example/p/1001-2.jpg', 2, true),
+ (3, 0, 1, 'Empaque anterior', 'https://cdn.lanlanix.example/p/1001-0.jpg', 3, false),
+ (3, 0, 7, 'Pañales', 'https://cdn.lanlanix.example/p/1007-1.jpg', 1, true);
+
+INSERT INTO "ProductSteps" ("IDProduct", "StepNumber", "Name", "IDAttributeType") VALUES
+ (6, 1, 'Escoja el color', 2), (7, 1, 'Escoja la talla', 3), (1, 1, 'Escoja la presentación', 1);
+
+-- Links: 1 linked, 2 related, 3 recommended, 4 complements.
+INSERT INTO "LinkedProducts" ("IDProduct", "IDProductLinked", "IDLinkType", "SortOrder") VALUES
+ (1, 2, 1, 1), (1, 3, 2, 1), (1, 2, 2, 2), (1, 4, 3, 1), (1, 9, 3, 2), (7, 8, 4, 1), (6, 5, 4, 1), (7, 6, 1, 1);
+
+INSERT INTO "ProductSets" ("IDProductSet", "Name", "Description", "IsActive") VALUES
+ (1, 'Botiquín', 'Un analgésico y una vitamina', true), (2, 'Set de verano', 'Fuera de temporada', false);
+SELECT setval(pg_get_serial_sequence('"ProductSets"', 'IDProductSet'), 2);
+INSERT INTO "ProductSetCategoryConstraints" ("IDProductSet", "IDProductCategory") VALUES (1, 11), (1, 12), (2, 21);
+
+INSERT INTO "CommentsByProduct" ("IDProduct", "IDClient", "ClientName", "Punctuation", "Comment", "IsActive", "CreateDate", "CreateProgId", "CreateUserId") VALUES
+ (1, 1, 'Ana', 5, 'Me quitó el dolor de cabeza rápido', true, '2026-10-01 10:00', 'seed', 'seed'),
+ (1, 2, 'Luis', 4, 'Buen precio', true, '2026-10-05 09:00', 'seed', 'seed'),
+ (1, 3, 'Marta', 1, 'Comentario retirado', false, '2026-10-06 09:00', 'seed', 'seed'),
+ (7, 1, 'Ana', 3, 'La talla M corre pequeña', true, '2026-11-02 15:30', 'seed', 'seed');
+
+INSERT INTO "ClientFavoriteProducts" ("IDClient", "IDProduct", "IsActive", "CreateDate") VALUES
+ (1, 1, true, '2026-09-01'), (1, 7, true, '2026-09-02'), (1, 3, false, '2026-09-03'), (2, 4, true, '2026-09-04');
+
+INSERT INTO "RecentSearches" ("IDClient", "IDProduct", "IDProductCategory", "Argument", "IsToCount", "IsActive", "CreateDate") VALUES
+ (1, 0, 0, 'acetaminofen', true, true, '2026-12-01 08:00'), (1, 7, 31, 'panales', true, true, '2026-12-02 08:00'),
+ (2, 0, 0, 'vitamina', true, true, '2026-12-03 08:00');

@@ -47,7 +47,7 @@ namespace WcfLanlanixCart
         /// </summary>
         /// <returns></returns>
         [OperationContract]
-        Product getDummyProduct();
+        Lanlanix.BLCart.Product.Product getDummyProduct();
 
         /// <summary>
         /// Gets the dummy product category.
@@ -145,12 +145,14 @@ namespace WcfLanlanixCart
         /// <param name="IDProductCategory">Category ID</param>
         /// <param name="IdShop">Shop ID</param>
         /// <returns></returns>
+        [OperationContract]
         [WebGet(UriTemplate = "GetAllActiveProductByCategory/{IDProductCategory}/{IdShop}/{IdDeliveryMethod}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetAllActiveProductByCategoryDeliveryMethod(string IDProductCategory, string IdShop, string IdDeliveryMethod);
 
         ///<summary>
         ///Returns a full list of products given a phonetic search
         ///</summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "GetProductsByPhoneticSearch", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetProductsByPhoneticSearch(SearchProductRequest request);
         /// <summary>
@@ -223,6 +225,7 @@ namespace WcfLanlanixCart
         /// </summary>
         /// <param name="IdProduct"></param>
         /// <returns></returns>
+        [OperationContract]
         [WebGet(UriTemplate = "GetProduct/{IdProduct}", RequestFormat = WebMessageFormat.Xml, ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetProduct(string IdProduct);
 
@@ -233,6 +236,7 @@ namespace WcfLanlanixCart
         /// <param name="IdProduct"></param>
         /// <param name="IdShop"></param>
         /// <returns></returns>
+        [OperationContract]
         [WebGet(UriTemplate = "GetProduct/{IdProduct}/{IdShop}", RequestFormat = WebMessageFormat.Xml, ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetProductWithShop(string IdProduct, string IdShop);
 
@@ -276,10 +280,9 @@ namespace WcfLanlanixCart
         ResponseObject GetProductsNameBySKU(List<string> SKUList);
 
         /// <summary>
-        /// This method has no [OperationContract], so the SaveRecentSearch route is not part of the
-        /// exposed contract. Add the attribute before relying on it. WebInvoke with no Method set
-        /// means POST, and the JSON body binds bare to pRequest.
+        /// WebInvoke with no Method set means POST, and the JSON body binds bare to pRequest.
         /// </summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "SaveRecentSearch", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ResponseObject SaveRecentSearch(RecentSearchRequest pRequest);
 
@@ -436,15 +439,16 @@ namespace WcfLanlanixCart
         #region color
 
         /// <summary>
-        /// Missing [OperationContract] means this route is not exposed even though it has a WebGet
-        /// template. The same applies to every member up to GetAllProductTypes.
+        /// Gets all active colors.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetAllActiveColors/", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         ResponseObject GetAllActiveColors();
         /// <summary>
         /// IDColor is a string because UriTemplate path variables bind only to strings. Any numeric
         /// conversion happens in the implementation.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetColorByID/{IDColor}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         ResponseObject GetColorByID(string IDColor); 
         #endregion
@@ -452,15 +456,16 @@ namespace WcfLanlanixCart
         #region ProductBrand
 
         /// <summary>
-        /// Not part of the contract without [OperationContract]. The trailing slash in the template
-        /// is part of the route that callers must use.
+        /// The trailing slash in the template is part of the route that callers must use.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetAllProductBrands/", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         ResponseObject GetAllProductBrands();
 
         /// <summary>
-        /// Not exposed for the same reason. pPrimaryKey is raw path text.
+        /// pPrimaryKey is raw path text.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetProductBrandByID/{pPrimaryKey}", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         ResponseObject GetProductBrandByID(string pPrimaryKey);
         #endregion
@@ -468,8 +473,9 @@ namespace WcfLanlanixCart
         #region ProductType
 
         /// <summary>
-        /// Not exposed without [OperationContract].
+        /// Gets all product types.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetAllProductTypes/", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
         ResponseObject GetAllProductTypes();
 
@@ -588,8 +594,7 @@ namespace WcfLanlanixCart
         ResponseObject GetProductsByLinkJSON(SearchByLinkRequest request);
         /// <summary>
         /// The body binds bare to PhoneticSearchRequest. GetProductsByPhoneticSearch above takes a
-        /// different request type and lacks [OperationContract], so this is the exposed phonetic
-        /// route.
+        /// different request type and returns the list unpaged; this route returns one page.
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "PhoneticSearchJSON", ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]

@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace WcfLanlanixCart
 {
-    public class Product : IProduct
+    public partial class Product : IProduct
     {
         public ResponseObject GetFullProductBySKU(string IDProductCategory, string IdShop, string IdDeliveryMethod, string SKU)
         {

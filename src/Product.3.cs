@@ -17,7 +17,7 @@ namespace WcfLanlanixCart
     /// WCF service class implementing IProduct; each call builds a ResponseObject and does not
     /// throw, since any failure is logged and turned into an error response.
     /// </summary>
-    public class Product: IProduct
+    public partial class Product: IProduct
     {
         #region Producto
         /// <summary>
@@ -45,7 +45,7 @@ namespace WcfLanlanixCart
                 else
                 {
                     //combos
-                    if (Setting.Settings.AllowDokkaCombos && Setting.Settings.AllowDetailCombos)
+                    if (Lanlanix.BLCart.Setting.Settings.AllowDokkaCombos && Lanlanix.BLCart.Setting.Settings.AllowDetailCombos)
                     {
                         // Combo failures are logged and swallowed here so the product detail is
                         // still returned, just without combos.
@@ -67,7 +67,7 @@ namespace WcfLanlanixCart
                                     {
                                         // The main SKU is queried first, so its combos come before
                                         // the attribute combos in the list.
-                                        string mainSkuCombo = Combos.Combos.GetCombosFromDokka(SKU, Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
+                                        string mainSkuCombo = Combos.Combos.GetCombosFromDokka(SKU, Lanlanix.BLCart.Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                                         // Only a reply whose text contains "Ok":true is parsed;
                                         // any other reply adds nothing for this SKU.
                                         if (mainSkuCombo.Contains("\"Ok\":true"))
@@ -98,7 +98,7 @@ namespace WcfLanlanixCart
                                         {
                                             if (!skuUsed.Contains(attribute.SKU))
                                             {
-                                                string comboRecord = Combos.Combos.GetCombosFromDokka(attribute.SKU, Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
+                                                string comboRecord = Combos.Combos.GetCombosFromDokka(attribute.SKU, Lanlanix.BLCart.Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                                                 if (comboRecord.Contains("\"Ok\":true"))
                                                 {
                                                     dynamic com = JsonConvert.DeserializeObject(comboRecord);
@@ -128,7 +128,7 @@ namespace WcfLanlanixCart
                                 else
                                 {
                                     //el sku del producto principal
-                                    string mainSkuCombo = Combos.Combos.GetCombosFromDokka(SKU, Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
+                                    string mainSkuCombo = Combos.Combos.GetCombosFromDokka(SKU, Lanlanix.BLCart.Setting.Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                                     if (mainSkuCombo.Contains("\"Ok\":true"))
                                     {
                                         dynamic com = JsonConvert.DeserializeObject(mainSkuCombo);

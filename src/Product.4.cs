@@ -371,7 +371,7 @@ namespace WcfLanlanixCart
 
                 System.Collections.Generic.List<ImageFile> imagens = Lanlanix.BLCart.Product.Product.GetImagesByProduct(Int32.Parse(IDProduct));
 
-                if (imagens.Count < 0)
+                if (imagens.Count == 0)
                 {
                     lvResult.Messages = new System.Collections.Generic.List<string>() { "INF0001" };
                     lvResult.IsValid = false;
@@ -406,7 +406,7 @@ namespace WcfLanlanixCart
 
                 System.Collections.Generic.List<ProductStep> productSteps = Lanlanix.BLCart.Product.Product.GetProductSteps(System.Int32.Parse(IdProduct));
 
-                if (productSteps.Count < 0)
+                if (productSteps.Count == 0)
                 {
                     lvResult.Messages = new System.Collections.Generic.List<string>() { "INF0001" };
                     lvResult.IsValid = false;

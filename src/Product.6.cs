@@ -17,7 +17,7 @@ using Lanlanix.BLCart.Product;
 
 namespace WcfLanlanixCart
 {
-    public class Product : IProduct
+    public partial class Product : IProduct
     {
 
         public ResponseObject InsertFlashSaleLog(RecommendedProductRequest request)

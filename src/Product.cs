@@ -15,7 +15,7 @@ namespace WcfLanlanixCart
     /// to IsValid false with INF0001 when there is no data, and on any exception logs the error and
     /// returns ErrorResponseResult. Messages is always replaced with a new list, never appended to.
     /// </summary>
-    public class Product : IProduct
+    public partial class Product : IProduct
     {
 
         /// <summary>

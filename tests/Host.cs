@@ -16,9 +16,13 @@ namespace Lanlanix.Tests
             return client.GetStringAsync(path).Result;
         }
 
-        public static JObject Get(string path)
+        // GET, with request headers given as name, value pairs
+        public static JObject Get(string path, params string[] headers)
         {
-            return JObject.Parse(GetText(path));
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
+            for (int i = 0; i < headers.Length; i += 2)
+                request.Headers.Add(headers[i], headers[i + 1]);
+            return JObject.Parse(client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
         }
 
         public static HttpResponseMessage Post(string path, string json)

@@ -44,5 +44,22 @@ namespace Lanlanix.DALCart
         public DbSet<Lanlanix.BLCart.Shop.ShopSchedule> ShopSchedules { get; set; }
         public DbSet<Lanlanix.BLCart.Shop.DeliveryArea> DeliveryAreas { get; set; }
         public DbSet<ScheduledBlock> ScheduledBlocks { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.Product> Products { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductAttribute> ProductAttributes { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductCategory> ProductCategories { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductStep> ProductSteps { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.LinkedProduct> LinkedProducts { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductSet> ProductSets { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.Color> Colors { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductBrand> ProductBrands { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.ProductType> ProductTypes { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.RecentSearch> RecentSearches { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.CommentByProduct> CommentsByProduct { get; set; }
+        public DbSet<Lanlanix.BLCart.Product.DatalakeCartProductEcommerce> DatalakeCartProductsEcommerce { get; set; }
+        public DbSet<Lanlanix.DALCart.Product.ProductShop> ProductShops { get; set; }
+        public DbSet<Lanlanix.DALCart.Product.ProductDeliveryMethod> ProductDeliveryMethods { get; set; }
+        public DbSet<Lanlanix.DALCart.Product.ProductSetCategoryConstraint> ProductSetCategoryConstraints { get; set; }
+        public DbSet<Lanlanix.DALCart.Product.FlashSaleLog> FlashSaleLogs { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Favorite.ClientFavoriteProduct> ClientFavoriteProducts { get; set; }
     }
 }

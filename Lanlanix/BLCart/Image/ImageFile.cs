@@ -6,7 +6,7 @@ using System.Linq;
 namespace Lanlanix.BLCart.Image
 {
     /// <summary>
-    /// Imagen (banner) de un tipo y grupo.
+    /// Imagen (banner) de un tipo y grupo; las imágenes de un producto llevan su IDProduct.
     /// </summary>
     public class ImageFile
     {
@@ -14,6 +14,7 @@ namespace Lanlanix.BLCart.Image
         public int IDImageFile { get; set; }
         public int IDImageType { get; set; }
         public int IDImageGroup { get; set; }
+        public int? IDProduct { get; set; }
         public string Name { get; set; }
         public string URL { get; set; }
         public int SortOrder { get; set; }

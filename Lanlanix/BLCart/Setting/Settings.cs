@@ -17,6 +17,51 @@ namespace Lanlanix.BLCart.Setting
             get { return decimal.Parse(BLEcommerce.Config.Settings.getConfigValue("ExpressMinPurchaseAmount"), CultureInfo.InvariantCulture); }
         }
 
+        // Combos de Dokka en el carrito y en el detalle del producto, y la tienda con que se consultan
+        public static bool AllowDokkaCombos
+        {
+            get { return ConfigFlag("AllowDokkaCombos"); }
+        }
+
+        public static bool AllowDetailCombos
+        {
+            get { return ConfigFlag("AllowDetailCombos"); }
+        }
+
+        public static string DefaultCombosShop
+        {
+            get { return BLEcommerce.Config.Settings.getConfigValue("DefaultCombosShop"); }
+        }
+
+        // Orígenes (encabezado Source) separados por coma que deben enviar el token del usuario
+        public static string SecurityTokenSource
+        {
+            get { return BLEcommerce.Config.Settings.getConfigValue("SecurityTokenSource") ?? ""; }
+        }
+
+        // El encabezado Source es obligatorio
+        public static bool UserSorceRequired
+        {
+            get { return ConfigFlag("UserSorceRequired"); }
+        }
+
+        // El token del usuario es obligatorio para todo origen
+        public static bool UserTokenRequired
+        {
+            get { return ConfigFlag("UserTokenRequired"); }
+        }
+
+        // Minutos de validez del token del usuario
+        public static int UserTokenMinutes
+        {
+            get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("UserTokenMinutes")); }
+        }
+
+        private static bool ConfigFlag(string key)
+        {
+            return string.Equals(BLEcommerce.Config.Settings.getConfigValue(key), "true", System.StringComparison.OrdinalIgnoreCase);
+        }
+
         // Tiendas que permiten retirar en tienda (ToGo) y no son franquicia
         private static IQueryable<Lanlanix.BLCart.Shop.Shop> ValidToGoShops(LanlanixBaseCartEntities db)
         {

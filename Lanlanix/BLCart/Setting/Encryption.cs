@@ -1,0 +1,72 @@
+using System;
+using System.Configuration;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace Lanlanix.BLCart.Setting
+{
+    /// <summary>
+    /// Cifrado AES de textos cortos con la llave EncryptionKey de la configuración, y el token del usuario:
+    /// "IDClient|vencimiento" cifrado.
+    /// </summary>
+    public static class Encryption
+    {
+        private static Aes Create()
+        {
+            var aes = Aes.Create();
+            using (var sha = SHA256.Create())
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["EncryptionKey"]));
+            return aes;
+        }
+
+        // Base64 del vector de inicio seguido del texto cifrado
+        public static string EncryptData(string value)
+        {
+            using (var aes = Create())
+            using (var encryptor = aes.CreateEncryptor())
+            {
+                byte[] plain = Encoding.UTF8.GetBytes(value);
+                byte[] cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+                byte[] data = new byte[aes.IV.Length + cipher.Length];
+                aes.IV.CopyTo(data, 0);
+                cipher.CopyTo(data, aes.IV.Length);
+                return Convert.ToBase64String(data);
+            }
+        }
+
+        public static string DecryptData(string value)
+        {
+            byte[] data = Convert.FromBase64String(value);
+            using (var aes = Create())
+            {
+                byte[] iv = new byte[aes.BlockSize / 8];
+                Array.Copy(data, iv, iv.Length);
+                aes.IV = iv;
+                using (var decryptor = aes.CreateDecryptor())
+                    return Encoding.UTF8.GetString(decryptor.TransformFinalBlock(data, iv.Length, data.Length - iv.Length));
+            }
+        }
+
+        public static string GenerateToken(string idClient)
+        {
+            return EncryptData(idClient + "|" + DateTime.UtcNow.AddMinutes(Settings.UserTokenMinutes).ToString("o", CultureInfo.InvariantCulture));
+        }
+
+        // El IDClient del token; un token que no se puede leer vuelve vacío y vencido
+        public static string DecryptToken(string token, out bool expired)
+        {
+            expired = true;
+            try
+            {
+                string[] parts = DecryptData(token).Split('|');
+                expired = DateTime.Parse(parts[1], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) < DateTime.UtcNow;
+                return parts[0];
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+    }
+}
