@@ -159,3 +159,28 @@ INSERT INTO "ClientFavoriteProducts" ("IDClient", "IDProduct", "IsActive", "Crea
 INSERT INTO "RecentSearches" ("IDClient", "IDProduct", "IDProductCategory", "Argument", "IsToCount", "IsActive", "CreateDate") VALUES
  (1, 0, 0, 'acetaminofen', true, true, '2026-12-01 08:00'), (1, 7, 31, 'panales', true, true, '2026-12-02 08:00'),
  (2, 0, 0, 'vitamina', true, true, '2026-12-03 08:00');
+
+-- Carts and checkout.
+INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
+ ('A_FranchiseVal', 'true'), ('AllowApplyCoupons', 'true'), ('DefaultSalonOrderTime', '20'), ('ValidateBinsCoupons', 'True'),
+ ('DefaultTaxPercent', '13'), ('SeniorDiscountPercent', '10'), ('V_MaxNumberOfCards', 'true'), ('MaxNumberOfCards', '3'),
+ ('V_MaxCardNumXDay', 'true'), ('MaxCardNumXDay', '3');
+
+-- 3 is inactive.
+INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "IsActive") VALUES
+ (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', true),
+ (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', true),
+ (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', false);
+SELECT setval(pg_get_serial_sequence('"Clients"', 'IDClient'), 3);
+
+INSERT INTO "DeliveryMethods" ("IDDeliveryMethod", "Name", "RequiresShop", "IsActive") VALUES
+ (1, 'Entrega a domicilio', false, true), (2, 'Retiro en tienda', true, true), (3, 'Entrega programada', false, false);
+INSERT INTO "PaymentMethods" ("IDPaymentMethod", "Name", "IsCard", "IsActive") VALUES
+ (1, 'Tarjeta de crédito o débito', true, true), (2, 'Efectivo contra entrega', false, true), (3, 'Transferencia', false, false);
+INSERT INTO "Taxes" ("IDTax", "Name", "Percent") VALUES (1, 'IVA', 13), (2, 'IVA medicamentos', 2);
+SELECT setval(pg_get_serial_sequence('"DeliveryMethods"', 'IDDeliveryMethod'), 3);
+SELECT setval(pg_get_serial_sequence('"PaymentMethods"', 'IDPaymentMethod'), 3);
+SELECT setval(pg_get_serial_sequence('"Taxes"', 'IDTax'), 2);
+
+-- The Botiquín set: an analgesic with a vitamin.
+INSERT INTO "ProductSetSKURules" ("IDProduct1", "IDProduct2", "Price") VALUES (1, 4, 4800), (3, 4, 5400);

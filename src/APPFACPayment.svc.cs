@@ -44,7 +44,7 @@ namespace WcfLanlanixCart
 
                     response.Messages = new List<string>();
 
-                    CredomaticResponse = Cart.GetAPPFACResponse(pOrderId);
+                    CredomaticResponse = Lanlanix.BLCart.Cart.Cart.GetAPPFACResponse(pOrderId);
 
                     if(CredomaticResponse.Responsetext == null)
                     {
@@ -102,7 +102,7 @@ namespace WcfLanlanixCart
                 string pFACResponsePassword = ConfigurationManager.AppSettings["FACResponsePassword"];
 
                 response.Messages = new List<string>();
-                CredomaticResponse = Cart.GetAPPFACResponse(pOrderId);
+                CredomaticResponse = Lanlanix.BLCart.Cart.Cart.GetAPPFACResponse(pOrderId);
 
                 if (CredomaticResponse.Responsetext == null)
                 {

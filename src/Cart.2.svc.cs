@@ -174,13 +174,13 @@ namespace WcfLanlanixCart
                     response.IsValid = false;
                     return response;
                 }
-                else if (Settings.A_FranchiseVal && Shop.ValidateFranchiseShop(CartAddress.Address.IdShop))
+                else if (Settings.A_FranchiseVal && Lanlanix.BLCart.Shop.Shop.ValidateFranchiseShop(CartAddress.Address.IdShop))
                 {
                     response.Messages = new List<string>() { "CARTVALFRAN01" };
                     response.IsValid = false;
                     return response;
                 }
-                else if (CartAddress.Address.IdShop != 0 && Shop.CheckShopType(CartAddress.Address.IdShop, 8) && CartAddress.Address.TableNumber > 0)
+                else if (CartAddress.Address.IdShop != 0 && Lanlanix.BLCart.Shop.Shop.CheckShopType(CartAddress.Address.IdShop, 8) && CartAddress.Address.TableNumber > 0)
                 {
                     DateTime baseDate = DateTime.Now;
                     baseDate = baseDate.AddMinutes(Settings.DefaultSalonOrderTime);
@@ -482,7 +482,7 @@ namespace WcfLanlanixCart
                                                 CRequest.ComboProducts[0].IdCombo);
                 response.IsValid = lvCart.UpdateCartToDB();
                 lvCart = Lanlanix.BLCart.Cart.Cart.UpdateCartInfoWithExtraInfo(CRequest.IdCart, true);
-                response.Parameters = ResponseObject.Serialize<List<CartProduct>>(lvCart.AddedProduct);
+                response.Parameters = ResponseObject.Serialize<CartProduct>(lvCart.AddedProduct);
                 return response;
             }
             catch (Exception ex)
@@ -554,7 +554,7 @@ namespace WcfLanlanixCart
                 Combos.ProcessExternalCombos(ResponseObject.Serialize<List<string>>(lvSKUList), lvIdCart.ToString(),
                                                     CRequest.ComboProducts[0].IdCombo);
                 response.IsValid = lvCart.UpdateCartToDB();
-                response.Parameters = ResponseObject.Serialize<List<CartProduct>>(lvCart.AddedProduct);
+                response.Parameters = ResponseObject.Serialize<CartProduct>(lvCart.AddedProduct);
                 return response;
             }
             catch (Exception ex)
@@ -576,13 +576,13 @@ namespace WcfLanlanixCart
             try
             {
                 Lanlanix.BLCart.Cart.Cart lvCart = new Lanlanix.BLCart.Cart.Cart();
-                if (lvCart == null)
+                Lanlanix.BLCart.Cart.Cart cartToCheckErrors = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
+                if (cartToCheckErrors == null)
                 {
                     response.IsValid = false;
                     response.Messages = new List<string>() { "CARVAL0001" };
                     return response;
                 }
-                Lanlanix.BLCart.Cart.Cart cartToCheckErrors = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
                 response.Messages.AddRange(cartToCheckErrors.ValidateCart());
 
@@ -1961,7 +1961,7 @@ namespace WcfLanlanixCart
                         response.IsValid = false;
                         return response;
                     }
-                    response.Parameters = ResponseObject.Serialize<Lanlanix.BLCart.Cart.Cart>(lvCart.AddedProduct);
+                    response.Parameters = ResponseObject.Serialize<CartProduct>(lvCart.AddedProduct);
                     if (lvCart.UpdateCartToDB())
                     {
                         response.IsValid = true;
@@ -2598,7 +2598,7 @@ namespace WcfLanlanixCart
                     {
                         decimal TAXERate = Settings.DefaultTaxPercent;
 
-                        decimal costWithoutTax = (decimal)(resultUberResponse["fee"].Value<long>() / 100);
+                        decimal costWithoutTax = (decimal)(resultUberResponse["fee"].Value<long>() / 100m);
                         decimal cost = costWithoutTax;
                         decimal MoneyTax = (cost / 100) * TAXERate;
                         cost = cost + MoneyTax;
@@ -2705,6 +2705,10 @@ namespace WcfLanlanixCart
                         {
                             Lanlanix.BLCart.ExternalPurchase.CartDTO.RemoveExternalPurchase(IDPurchase.Value);
                             response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR002", Description = "No se puedo guardar la compra" };
+                        response.Success = false;
+                        return response;
+                            response.Success = false;
+                            return response;
                         }
                         new Lanlanix.BLCart.Cart.Cart().UpdatePurchaseStatus(IDPurchase.Value, 1);
                         PurchaseManager.UpdateFlags(PurchaseManager.PurchaseFlags.Stocked, IDPurchase.Value, true);

@@ -26,7 +26,7 @@ namespace WcfLanlanixCart
         ///Allows to Request an Empty Cart from Server
         ///</descrption>
         [OperationContract]
-        Cart getEmptyCart();
+        Lanlanix.BLCart.Cart.Cart getEmptyCart();
 
         ///<descrption>
         ///Allows to Request an Empty CartProduct from Server
@@ -116,7 +116,7 @@ namespace WcfLanlanixCart
         ///Allows to Request an Empty ReducedProduct from Server
         ///</descrption>
         [OperationContract]
-        Product getDummyReducedProduct();
+        Lanlanix.BLCart.ReducedProduct.Product getDummyReducedProduct();
 
         ///<descrption>
         ///Allows to Request an Empty ClientFavoriteProduct from Server

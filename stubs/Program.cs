@@ -12,6 +12,10 @@ namespace Stubs
         static readonly Dictionary<string, Action<HttpListenerContext>> Handlers = new Dictionary<string, Action<HttpListenerContext>>
         {
             { "/dokka/", Dokka.Handle },
+            { "/credomatic/", CardGateway.Handle },
+            { "/fac/", CardGateway.Handle },
+            { "/powertranz/", CardGateway.Handle },
+            { "/uber/", Uber.Handle },
         };
 
         public static void Main(string[] args)

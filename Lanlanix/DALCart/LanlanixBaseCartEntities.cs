@@ -4,6 +4,7 @@ using Lanlanix.BLCart.Scheduled;
 using Lanlanix.DALCart.Models;
 using Microsoft.EntityFrameworkCore;
 using System.Configuration;
+using System.Transactions;
 
 namespace Lanlanix.DALCart
 {
@@ -17,6 +18,9 @@ namespace Lanlanix.DALCart
 
         public LanlanixBaseCartEntities()
         {
+            // Ninguna operación usa transacciones de ambiente. Bajo Mono a veces un hilo del host queda con una que nunca
+            // termina; EF Core se uniría a ella y la conexión volvería al pool con la transacción abierta.
+            Transaction.Current = null;
             lock (schemaLock)
             {
                 if (!schemaReady)
@@ -61,5 +65,21 @@ namespace Lanlanix.DALCart
         public DbSet<Lanlanix.DALCart.Product.ProductSetCategoryConstraint> ProductSetCategoryConstraints { get; set; }
         public DbSet<Lanlanix.DALCart.Product.FlashSaleLog> FlashSaleLogs { get; set; }
         public DbSet<Lanlanix.BLCart.Cart.Favorite.ClientFavoriteProduct> ClientFavoriteProducts { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Favorite.ClientFavoriteOrder> ClientFavoriteOrders { get; set; }
+        public DbSet<Lanlanix.DALCart.Product.ProductSetSKURule> ProductSetSKURules { get; set; }
+        public DbSet<StoredCart> Carts { get; set; }
+        public DbSet<CartCombo> CartCombos { get; set; }
+        public DbSet<CartRemovalLog> CartRemovalLogs { get; set; }
+        public DbSet<GatewayLog> GatewayLogs { get; set; }
+        public DbSet<GatewayHtml> GatewayHtmls { get; set; }
+        public DbSet<UberLog> UberLogs { get; set; }
+        public DbSet<Lanlanix.BLCart.Purchase.Purchase> Purchases { get; set; }
+        public DbSet<Lanlanix.BLCart.Purchase.PurchaseDetail> PurchaseDetails { get; set; }
+        public DbSet<Lanlanix.BLCart.ExternalPurchase.InventoryDetail> InventoryDetails { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Purchase.DeliveryMethod.DeliveryMethod> DeliveryMethods { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Purchase.PaymentMethod.PaymentMethod> PaymentMethods { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Purchase.Tax.Tax> Taxes { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Purchase.PaymentMethod.Credomatic.SavedCard> SavedCards { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientFullEntity> Clients { get; set; }
     }
 }

@@ -121,5 +121,38 @@ namespace Lanlanix.BLCart.Product
                 return Product.Load(db, products, idShop);
             }
         }
+
+        // Categorías de cada set activo
+        public static List<ProductSetCategoryConstraintObject> GetProductSetCategoryConstraint()
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return (from c in db.ProductSetCategoryConstraints
+                        join s in db.ProductSets on c.IDProductSet equals s.IDProductSet
+                        join k in db.ProductCategories on c.IDProductCategory equals k.IDProductCategory
+                        where s.IsActive
+                        orderby s.IDProductSet, k.SortOrder
+                        select new ProductSetCategoryConstraintObject
+                        { IDProductSet = s.IDProductSet, ProductSetName = s.Name, IDProductCategory = k.IDProductCategory, CategoryName = k.Name }).ToList();
+            }
+        }
+
+        // Precio del set armado con los dos productos, en cualquier orden; Price -1 si no hay regla
+        public static Lanlanix.DALCart.Product.ProductSetSKURule GetProductSetPriceByConstraint(int idProduct1, int idProduct2)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.ProductSetSKURules.FirstOrDefault(r => (r.IDProduct1 == idProduct1 && r.IDProduct2 == idProduct2) || (r.IDProduct1 == idProduct2 && r.IDProduct2 == idProduct1))
+                    ?? new Lanlanix.DALCart.Product.ProductSetSKURule { IDProduct1 = idProduct1, IDProduct2 = idProduct2, Price = -1 };
+            }
+        }
+    }
+
+    public class ProductSetCategoryConstraintObject
+    {
+        public int IDProductSet { get; set; }
+        public string ProductSetName { get; set; }
+        public int IDProductCategory { get; set; }
+        public string CategoryName { get; set; }
     }
 }

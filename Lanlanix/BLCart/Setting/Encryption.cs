@@ -7,23 +7,33 @@ using System.Text;
 namespace Lanlanix.BLCart.Setting
 {
     /// <summary>
-    /// Cifrado AES de textos cortos con la llave EncryptionKey de la configuración, y el token del usuario:
+    /// Cifrado AES de textos cortos, con la llave EncryptionKey de la configuración o la que se indique, y el token del usuario:
     /// "IDClient|vencimiento" cifrado.
     /// </summary>
     public static class Encryption
     {
-        private static Aes Create()
+        private static Aes Create(string key)
         {
             var aes = Aes.Create();
             using (var sha = SHA256.Create())
-                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["EncryptionKey"]));
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
             return aes;
         }
 
-        // Base64 del vector de inicio seguido del texto cifrado
         public static string EncryptData(string value)
         {
-            using (var aes = Create())
+            return EncryptData(value, ConfigurationManager.AppSettings["EncryptionKey"]);
+        }
+
+        public static string DecryptData(string value)
+        {
+            return DecryptData(value, ConfigurationManager.AppSettings["EncryptionKey"]);
+        }
+
+        // Base64 del vector de inicio seguido del texto cifrado con la llave
+        internal static string EncryptData(string value, string key)
+        {
+            using (var aes = Create(key))
             using (var encryptor = aes.CreateEncryptor())
             {
                 byte[] plain = Encoding.UTF8.GetBytes(value);
@@ -35,10 +45,10 @@ namespace Lanlanix.BLCart.Setting
             }
         }
 
-        public static string DecryptData(string value)
+        internal static string DecryptData(string value, string key)
         {
             byte[] data = Convert.FromBase64String(value);
-            using (var aes = Create())
+            using (var aes = Create(key))
             {
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Array.Copy(data, iv, iv.Length);

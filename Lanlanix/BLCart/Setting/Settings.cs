@@ -57,6 +57,68 @@ namespace Lanlanix.BLCart.Setting
             get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("UserTokenMinutes")); }
         }
 
+        // Rechaza las direcciones con tienda franquicia
+        public static bool A_FranchiseVal
+        {
+            get { return ConfigFlag("A_FranchiseVal"); }
+        }
+
+        // El cliente puede aplicar cupones al carrito
+        public static bool AllowApplyCoupons
+        {
+            get { return ConfigFlag("AllowApplyCoupons"); }
+        }
+
+        // Minutos hasta que está listo un pedido para comer en la tienda (mesa)
+        public static int DefaultSalonOrderTime
+        {
+            get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("DefaultSalonOrderTime")); }
+        }
+
+        // "True": los cupones de certificado de regalo solo valen con tarjetas de su BIN
+        public static string ValidateBinsCoupons
+        {
+            get { return BLEcommerce.Config.Settings.getConfigValue("ValidateBinsCoupons"); }
+        }
+
+        // Porcentaje de impuesto del envío externo
+        public static decimal DefaultTaxPercent
+        {
+            get { return ConfigDecimal("DefaultTaxPercent"); }
+        }
+
+        // Porcentaje de descuento de ciudadano de oro
+        public static decimal SeniorDiscountPercent
+        {
+            get { return ConfigDecimal("SeniorDiscountPercent"); }
+        }
+
+        // Límite de tarjetas guardadas por cliente (MaxNumberOfCards) y de tarjetas distintas por día (MaxCardNumXDay), y si se validan
+        public static bool V_MaxNumberOfCards
+        {
+            get { return ConfigFlag("V_MaxNumberOfCards"); }
+        }
+
+        public static bool V_MaxCardNumXDay
+        {
+            get { return ConfigFlag("V_MaxCardNumXDay"); }
+        }
+
+        public static int MaxNumberOfCards
+        {
+            get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("MaxNumberOfCards")); }
+        }
+
+        public static int MaxCardNumXDay
+        {
+            get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("MaxCardNumXDay")); }
+        }
+
+        private static decimal ConfigDecimal(string key)
+        {
+            return decimal.Parse(BLEcommerce.Config.Settings.getConfigValue(key), CultureInfo.InvariantCulture);
+        }
+
         private static bool ConfigFlag(string key)
         {
             return string.Equals(BLEcommerce.Config.Settings.getConfigValue(key), "true", System.StringComparison.OrdinalIgnoreCase);

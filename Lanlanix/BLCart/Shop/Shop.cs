@@ -71,6 +71,22 @@ namespace Lanlanix.BLCart.Shop
             }
         }
 
+        public static bool ValidateFranchiseShop(int idShop)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.Shops.Any(s => s.IDShop == idShop && s.IsFranchise);
+            }
+        }
+
+        public static bool CheckShopType(int idShop, int idShopType)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.Shops.Any(s => s.IDShop == idShop && s.IDShopType == idShopType);
+            }
+        }
+
         // La tienda está abierta en este momento según su horario
         public static bool CheckShopOpen(int idShop)
         {

@@ -56,4 +56,16 @@ namespace Lanlanix.DALCart.Product
         public string SKU { get; set; }
         public DateTime CreateDate { get; set; }
     }
+
+    /// <summary>
+    /// Precio de un set armado con dos productos.
+    /// </summary>
+    public class ProductSetSKURule
+    {
+        [Key]
+        public int IDProductSetSKURule { get; set; }
+        public int IDProduct1 { get; set; }
+        public int IDProduct2 { get; set; }
+        public decimal Price { get; set; }
+    }
 }

@@ -1,4 +1,7 @@
 using Lanlanix.DALCart;
+using Lanlanix.DALCart.Models;
+using Lanlanix.Shared.Request;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -45,6 +48,55 @@ namespace Lanlanix.BLCart.Product.Combos
                 return combos.Where(c => c.Price > 0 && c.Quantity > 0 && active.Contains(c.Sku)
                     && (c.StartDate == null || c.StartDate <= now) && (c.EndDate == null || c.EndDate >= now)).ToList();
             }
+        }
+    
+        // El paquete vigente idCombo que Dokka ofrece para el SKU en el carrito; null si no hay
+        private static Combos FindPack(string sku, Guid idCart, int idCombo)
+        {
+            string answer = GetCombosFromDokka(sku, Lanlanix.BLCart.Setting.Settings.DefaultCombosShop, idCart, idCombo);
+            if (!answer.Contains("\"Ok\":true"))
+                return null;
+            var packs = ResponseObject.Deserialize<List<Combos>>(JObject.Parse(answer)["Value"].ToString());
+            return ValidateCombos(packs).FirstOrDefault(c => c.IdPack == idCombo.ToString());
+        }
+
+        // Código de error de una línea de combo: ERRCOM0004 si Dokka no ofrece el paquete para el SKU, ERRCOM0005 si la
+        // cantidad no es la del paquete (sus unidades del mismo SKU, o una, por comboQuantity); "" si sirve o no es de combo
+        public static string ValidateComboProduct(string sku, int quantity, Guid idCart, int comboQuantity, int idCombo, bool isItForCombo)
+        {
+            if (!isItForCombo)
+                return "";
+            var pack = FindPack(sku, idCart, idCombo);
+            if (pack == null)
+                return "ERRCOM0004";
+            int perCombo = pack.Sku == sku ? pack.Quantity : 1;
+            return comboQuantity > 0 && quantity == perCombo * comboQuantity ? "" : "ERRCOM0005";
+        }
+
+        // La misma validación para una línea que se edita en su lugar (localCartProductId)
+        public static string ValidateComboProductOpen(string sku, int quantity, Guid idCart, int comboQuantity, int idCombo, bool isItForCombo, int localCartProductId)
+        {
+            return ValidateComboProduct(sku, quantity, idCart, comboQuantity, idCombo, isItForCombo);
+        }
+
+        // Aplica al carrito el precio del paquete idCombo de cada SKU (uno, o una lista JSON) cuyas unidades son del mismo SKU;
+        // false si alguno no tiene el paquete
+        public static bool ProcessExternalCombos(string skus, string idCart, int idCombo)
+        {
+            var list = skus.TrimStart().StartsWith("[") ? ResponseObject.Deserialize<List<string>>(skus) : new List<string> { skus };
+            bool applied = true;
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                foreach (var sku in list)
+                {
+                    var pack = FindPack(sku, Guid.Parse(idCart), idCombo);
+                    applied &= pack != null;
+                    if (pack != null && pack.Sku == sku)
+                        db.CartCombos.Add(new CartCombo { IdCart = Guid.Parse(idCart), IdCombo = idCombo, Sku = sku, PackPrice = pack.Price, PackQuantity = pack.Quantity });
+                }
+                db.SaveChanges();
+            }
+            return applied;
         }
     }
 }
