@@ -11,6 +11,7 @@ ROOT=$(pwd)
 HTTP_PORT=8080
 FASTCGI_PORT=9000
 STUBS_PORT=8091  # the stand-ins in stubs/; src/Web.config's DokkaUrl points at it
+# the stand-ins also answer SOAP on STUBS_PORT+1 (8092): src/Web.config's client endpoint for the inventory bus points at it
 DB_PORT=5432
 DB_NAME=lanlanix
 DB_USER=lanlanix
@@ -62,7 +63,8 @@ start_stubs() {
   echo $! > "$RUN/stubs.pid"
   local up=no
   for i in $(seq 20); do
-    curl -s -o /dev/null "http://127.0.0.1:$STUBS_PORT/dokka/combos?sku=x&shop=x&cart=x" && { up=yes; break; }
+    curl -s -o /dev/null "http://127.0.0.1:$STUBS_PORT/dokka/combos?sku=x&shop=x&cart=x" \
+      && curl -s -o /dev/null "http://127.0.0.1:$((STUBS_PORT+1))/inventario?wsdl" && { up=yes; break; }
     sleep 1
   done
   [ "$up" = yes ] || { echo "the stand-ins did not answer; see $RUN/stubs.log" >&2; exit 1; }

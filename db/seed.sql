@@ -167,10 +167,10 @@ INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
  ('V_MaxCardNumXDay', 'true'), ('MaxCardNumXDay', '3');
 
 -- 3 is inactive.
-INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "IsActive") VALUES
- (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', true),
- (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', true),
- (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', false);
+INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "Phone", "IsActive", "CreateDate", "CreateProgId", "CreateUserId") VALUES
+ (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', '8888-0001', true, '2026-01-10', 'seed', 'seed'),
+ (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', '8888-0002', true, '2026-02-10', 'seed', 'seed'),
+ (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', '8888-0003', false, '2026-03-10', 'seed', 'seed');
 SELECT setval(pg_get_serial_sequence('"Clients"', 'IDClient'), 3);
 
 INSERT INTO "DeliveryMethods" ("IDDeliveryMethod", "Name", "RequiresShop", "IsActive") VALUES
@@ -184,3 +184,36 @@ SELECT setval(pg_get_serial_sequence('"Taxes"', 'IDTax'), 2);
 
 -- The Botiquín set: an analgesic with a vitamin.
 INSERT INTO "ProductSetSKURules" ("IDProduct1", "IDProduct2", "Price") VALUES (1, 4, 4800), (3, 4, 5400);
+
+-- BombaCart: inventory presentation of the SKUs, delivery statuses, exchanges, gift certificates, surveys, client addresses.
+INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
+ ('AllowDistanceMatrix', 'true'), ('PurchasePrimaryDeliveryStatus', '1'), ('CanceledPurchaseDeliveryStatus', '5');
+
+UPDATE "ProductAttributes" SET "SkuType" = 1 WHERE "SKU" = '100101';
+UPDATE "ProductAttributes" SET "SkuType" = 2 WHERE "SKU" = '100102';
+UPDATE "Products" SET "SkuType" = 3 WHERE "SKU" = '1004';
+
+INSERT INTO "DeliveryStatuses" ("IDDeliveryStatus", "Name") VALUES
+ (1, 'Recibida'), (2, 'En preparación'), (3, 'En camino'), (4, 'Entregada'), (5, 'Cancelada');
+
+-- Loaded exchanges; ProcessExchanges publishes the ones in force.
+INSERT INTO "Exchanges" ("Laboratory", "Code", "Description", "CustomerMessage", "StartDate", "EndDate", "Stage", "IsActive", "CreateDate", "CreateProgId", "CreateUserId") VALUES
+ ('Farmalab', 'CJ-100', 'Acetaminofén 3x2', 'Lleve 3 y pague 2', '2026-01-01', '2027-12-31', 1, true, '2026-01-01', 'seed', 'seed'),
+ ('Bienestar', 'CJ-200', 'Vitamina C 4x3', 'Lleve 4 y pague 3', '2025-01-01', '2025-12-31', 1, false, '2025-01-01', 'seed', 'seed');
+INSERT INTO "RedemptionRules" ("Sku", "ExchangeCode", "BuyQuantity", "GiftQuantity", "Description", "IsActive") VALUES
+ ('1001', 'CJ-100', 2, 1, 'Por 2 cajas, 1 de regalo', true), ('1001', 'CJ-100', 4, 2, 'Por 4 cajas, 2 de regalo', true),
+ ('1004', 'CJ-200', 3, 1, 'Por 3 frascos, 1 de regalo', false);
+
+-- Gift certificates: with a card BIN, for one product, expired, inactive.
+INSERT INTO "GiftCertificates" ("Code", "Amount", "Sku", "Bin", "ValidUntil", "IsActive") VALUES
+ ('REGALO5000', 5000, NULL, NULL, '2027-12-31', true), ('VISA1000', 1000, NULL, '411111', NULL, true),
+ ('PANAL500', 500, '1007', NULL, NULL, true), ('VENCIDO', 800, NULL, NULL, '2024-01-01', true), ('INACTIVO', 900, NULL, NULL, NULL, false);
+
+INSERT INTO "SurveyQuestions" ("IDSurveyQuestion", "Text", "IsActive") VALUES
+ (1, '¿Cómo califica la atención?', true), (2, '¿Cómo califica el tiempo de entrega?', true), (3, '¿Recomendaría la tienda?', false);
+SELECT setval(pg_get_serial_sequence('"SurveyQuestions"', 'IDSurveyQuestion'), 3);
+
+INSERT INTO "ClientAddresses" ("IDClientAddress", "IDClient", "Name", "Address", "IDAddressProvince", "IDAddressCanton", "IDAddressDistrict", "Latitude", "Longitude", "IsActive") VALUES
+ (1, 1, 'Casa', 'Del parque de Escazú 200 m norte', 1, 102, 10201, 9.9187, -84.1390, true),
+ (2, 2, 'Oficina', 'Avenida 2, San José', 1, 101, 10101, 9.9330, -84.0800, true);
+SELECT setval(pg_get_serial_sequence('"ClientAddresses"', 'IDClientAddress'), 2);

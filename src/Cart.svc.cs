@@ -33,7 +33,7 @@ using Lanlanix.BLBomba.ClientAddress;
 using Lanlanix.BLBomba.CreditCardCoupons;
 using Lanlanix.BLBomba.ClientPhone;
 using Lanlanix.BLCart.Promotion.Coupon;
-using Lanlanix.BLBomba.srf_inventory;
+using WcfLanlanixCart.srf_inventory;
 using Lanlanix.BLBomba.ReceiptBombastore;
 using Lanlanix.BLBomba.Purchase;
 using Lanlanix.BLCart.Cart.Purchase;
@@ -79,9 +79,9 @@ namespace WcfLanlanixCart
             return new Lanlanix.BLCart.Cart.SatisfactionSurvey();
         }
 
-        public Product getPrilevoProduct()
+        public Lanlanix.BLBomba.Product.Product getPrilevoProduct()
         {
-            return new Product();
+            return new Lanlanix.BLBomba.Product.Product();
         }
 
         public Lanlanix.BLBomba.Exchange.Exchange getPrilevoExchange()
@@ -431,7 +431,7 @@ namespace WcfLanlanixCart
                         {
                             var Oc = cx.Exchanges.Where(a => a.Code == Code).FirstOrDefault();
                             Oc.Laboratory = Laboratory;
-                            Oc.Code = Laboratory;
+                            Oc.Code = Code;
                             Oc.Description = Description;
                             Oc.CustomerMessage = CustomerMessage;
                             Oc.StartDate = DateTime.Parse(StartDate);
@@ -521,7 +521,7 @@ namespace WcfLanlanixCart
                         {
                             var Oc = cx.Exchanges.Where(a => a.Code == Code).FirstOrDefault();
                             Oc.Laboratory = Laboratory;
-                            Oc.Code = Laboratory;
+                            Oc.Code = Code;
                             Oc.Description = Description;
                             Oc.CustomerMessage = CustomerMessage;
                             Oc.StartDate = DateTime.Parse(StartDate);
@@ -543,6 +543,9 @@ namespace WcfLanlanixCart
                                 StartDate = DateTime.Parse(StartDate),
                                 EndDate = DateTime.Parse(EndDate),
                                 Stage = int.Parse(Stage),
+                                CreateDate = DateTime.Now,
+                                CreateProgId = "FSV",
+                                CreateUserId = "FSV",
                             };
                             cx.Exchanges.Add(nc);
                         }
@@ -749,7 +752,7 @@ namespace WcfLanlanixCart
 
 
 
-                Lanlanix.BLBomba.srf_inventory.ResponseObject objInqResponse = new Lanlanix.BLBomba.srf_inventory.ResponseObject();
+                srf_inventory.ResponseObject objInqResponse = new srf_inventory.ResponseObject();
 
                 #region "Caja"
                 string sBoxInventorySku = InventoryResponse.GetBoxInventorySkus(request.Skus);
@@ -930,7 +933,7 @@ namespace WcfLanlanixCart
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
                 var _0objGUID = Guid.Parse(request.IDCart);
-                Lanlanix.BLBomba.srf_inventory.ResponseObject objInqResponse = new Lanlanix.BLBomba.srf_inventory.ResponseObject();
+                srf_inventory.ResponseObject objInqResponse = new srf_inventory.ResponseObject();
 
                 #region "Caja"
                 string sBoxInventorySku = InventoryResponse.GetBoxInventorySkus(request.Skus);
@@ -960,7 +963,7 @@ namespace WcfLanlanixCart
                 if (objInv != "" && objInv != null)
                 {
 
-                    objInqResponse = ResponseObject.Deserialize<Lanlanix.BLBomba.srf_inventory.ResponseObject>(objInv);
+                    objInqResponse = ResponseObject.Deserialize<srf_inventory.ResponseObject>(objInv);
 
                     //PROCESO DE INVENTARIO
                     Lanlanix.BLPrilevo.Inventory.InventoryResponse.DeleteTempData(Guid.Parse(request.IDCart));
@@ -1071,7 +1074,7 @@ namespace WcfLanlanixCart
                             try
                             {
                                 var lstResults = lstResult.Where(a => a.InventoryDetailList != null && a.InventoryDetailList.Count > 0).ToList();
-                                Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Cart>(_0objGUID);
+                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(_0objGUID);
 
                                 if (objCart != null && Settings.AllowDokkaCombos)
                                 {
@@ -1159,7 +1162,7 @@ namespace WcfLanlanixCart
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
                 var _0objGUID = Guid.Parse(request.IDCart);
-                var objInqResponse = new Lanlanix.BLBomba.srf_inventory.ResponseObject();
+                var objInqResponse = new srf_inventory.ResponseObject();
 
                 string requestInvent = Lanlanix.BLPrilevo.Inventory.InventoryResponse.GetDokkaInventoryRequest(request.IDCart, request.Skus);
                 try
@@ -1187,7 +1190,7 @@ namespace WcfLanlanixCart
 
                 if (objInv != "" && objInv != null)
                 {
-                    objInqResponse = ResponseObject.Deserialize<Lanlanix.BLBomba.srf_inventory.ResponseObject>(objInv);
+                    objInqResponse = ResponseObject.Deserialize<srf_inventory.ResponseObject>(objInv);
                     Lanlanix.BLPrilevo.Inventory.InventoryResponse.DeleteTempData(Guid.Parse(request.IDCart));
 
                     if (!Lanlanix.BLPrilevo.Inventory.InventoryResponse.SaveDokkaResponse(request.IDCart, objInqResponse.Value.ToString()))
@@ -1287,7 +1290,7 @@ namespace WcfLanlanixCart
                             try
                             {
                                 var lstResults = lstResult.Where(a => a.InventoryDetailList != null && a.InventoryDetailList.Count > 0).ToList();                               
-                                Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Cart>(_0objGUID);
+                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(_0objGUID);
 
                                 if (objCart != null && Settings.AllowDokkaCombos)
                                 {
@@ -1479,7 +1482,7 @@ namespace WcfLanlanixCart
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
 
-                Lanlanix.BLBomba.srf_inventory.ResponseObject objInqResponse = new Lanlanix.BLBomba.srf_inventory.ResponseObject();
+                srf_inventory.ResponseObject objInqResponse = new srf_inventory.ResponseObject();
 
                 #region "Caja"
                 string sBoxInventorySku = Lanlanix.BLCart.Product.Product.GetProductAttributesSku(sku);
@@ -1573,7 +1576,7 @@ namespace WcfLanlanixCart
                             }
                         }
 
-                        var shopData = Shop.GetShopDataByCode(item);
+                        var shopData = Lanlanix.BLCart.Shop.Shop.GetShopDataByCode(item);
                         objApiInventoryResponse.ShopName = shopData[0];
                         objApiInventoryResponse.Address = shopData[1];
                         lstProduct.Add(objApiInventoryResponse);
@@ -1622,7 +1625,7 @@ namespace WcfLanlanixCart
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
 
-                if (!Shop.ValidateShopExistsByCode(shopCode))
+                if (!Lanlanix.BLCart.Shop.Shop.ValidateShopExistsByCode(shopCode))
                 {
                     loReturn.IsValid = false;
                     loReturn.Messages = new List<string> { "INF0003" };
@@ -1637,7 +1640,7 @@ namespace WcfLanlanixCart
                 }
 
 
-                Lanlanix.BLBomba.srf_inventory.ResponseObject objInqResponse = new Lanlanix.BLBomba.srf_inventory.ResponseObject();
+                srf_inventory.ResponseObject objInqResponse = new srf_inventory.ResponseObject();
 
                 #region "Caja"
                 string sBoxInventorySku = Lanlanix.BLCart.Product.Product.GetProductAttributesSku(sku);
@@ -1731,7 +1734,7 @@ namespace WcfLanlanixCart
                             }
                         }
 
-                        var shopData = Shop.GetShopDataByCode(item);
+                        var shopData = Lanlanix.BLCart.Shop.Shop.GetShopDataByCode(item);
                         objApiInventoryResponse.ShopName = shopData[0];
                         objApiInventoryResponse.Address = shopData[1];
                         lstProduct.Add(objApiInventoryResponse);
@@ -1775,6 +1778,77 @@ namespace WcfLanlanixCart
         #endregion
 
         #region "Cancelar compra"
+
+        public ResponseObject SaveClient(ResponseObject response)
+        {
+            return SaveClientData(response, false, false);
+        }
+
+        public ResponseObject SaveEncryptedClient(ResponseObject response)
+        {
+            return SaveClientData(response, true, false);
+        }
+
+        public ResponseObject SaveEncryptedClientCoupon(ResponseObject response)
+        {
+            return SaveClientData(response, true, true);
+        }
+
+        /// <summary>
+        /// Registra o actualiza el cliente que viene en Parameters (cifrado con Encryption en las variantes Encrypted);
+        /// la variante Coupon registra además su cupón de bienvenida. Si un paso falla después de guardar, se revierte.
+        /// </summary>
+        private ResponseObject SaveClientData(ResponseObject response, bool pEncrypted, bool pWithCoupon)
+        {
+            var loReturn = new ResponseObject();
+            loReturn.IsValid = false;
+            loReturn.WithErrors = false;
+            bool IsNew = false;
+            ClientFullEntity TempData = null;
+            SaveClientResult lvResult = null;
+            try
+            {
+                string clientJson = response.Parameters == null ? "" : response.Parameters.ToString();
+                if (pEncrypted)
+                {
+                    clientJson = Encryption.DecryptData(clientJson);
+                }
+                ClientFullEntity client = ResponseObject.Deserialize<ClientFullEntity>(clientJson);
+                List<string> errors = ClientFullEntity.ValidateEntityData(client, pWithCoupon);
+                if (errors.Count > 0)
+                {
+                    loReturn.Messages = errors;
+                    return loReturn;
+                }
+
+                TempData = ClientFullEntity.GetClientFullData(client.IDClient);
+                IsNew = TempData == null;
+                lvResult = client.ClientToSave(response.ProgId, response.UserId).Save(response.ProgId, response.UserId);
+
+                if (pWithCoupon && !ClientFullEntity.AddClientCoupon(lvResult.Client.IDClient, client.Coupon))
+                {
+                    RollbackClient(IsNew, TempData, lvResult, "CLICPN0001", response);
+                    loReturn.Messages = new List<string> { "CLICPN0001" };
+                    return loReturn;
+                }
+
+                lvResult.Client.PasswordHash = null;
+                loReturn.IsValid = true;
+                loReturn.Messages = new List<string> { "OK0001" };
+                loReturn.Parameters = ResponseObject.Serialize(lvResult.Client);
+                return loReturn;
+            }
+            catch (Exception ex)
+            {
+                if (lvResult != null)
+                {
+                    RollbackClient(IsNew, TempData, lvResult, ex.Message, response);
+                }
+                new ErrorHandler().ErrorLog(ex, short.Parse(ConfigurationManager.AppSettings["IDSourceApp"]));
+                loReturn = loReturn.ErrorResponseResult(loReturn);
+                return loReturn;
+            }
+        }
 
         private void RollbackClient(bool IsNew, ClientFullEntity TempData, SaveClientResult lvResult, string pError, ResponseObject response)
         {
@@ -1918,7 +1992,7 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Product> lstResult = new Product().GetAllReducedProductsByFilter(
+                List<Lanlanix.BLBomba.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().GetAllReducedProductsByFilter(
                             short.Parse(IDProductCategory), int.Parse(IdShop), int.Parse(IdDeliveryMethod), 0, int.Parse(FilterTop));
                 if (lstResult.Count() == 0)
                 {
@@ -1944,7 +2018,7 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Product> lstResult = new Product().GetAllActiveReducedProductByCategoryAndBrand(request.Argument,
+                List<Lanlanix.BLBomba.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().GetAllActiveReducedProductByCategoryAndBrand(request.Argument,
                     short.Parse(request.IDProductCategory.ToString()), request.IdShop.Value, request.IdDeliveryMethod.Value);
                 if (lstResult.Count() == 0)
                 {
@@ -1970,7 +2044,7 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Product> lstResult = new Product().GetProductsByPhoneticSearch(request.Argument, request.IDProductCategory);
+                List<Lanlanix.BLBomba.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().GetProductsByPhoneticSearch(request.Argument, request.IDProductCategory);
                 if (lstResult.Count() == 0)
                 {
                     response.Messages = new List<string> { "INF0001" };
@@ -1997,7 +2071,7 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Product> lstResult = new Product().PhoneticSearchReducedProductLink(request.Argument, request.IDProductCategory);
+                List<Lanlanix.BLBomba.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().PhoneticSearchReducedProductLink(request.Argument, request.IDProductCategory);
                 if (lstResult.Count() == 0)
                 {
                     response.Messages = new List<string> { "INF0001" };
@@ -2022,7 +2096,7 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Lanlanix.BLCart.Product.Product> lstResult = new Product().GetMolecule(pSKU);
+                List<Lanlanix.BLCart.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().GetMolecule(pSKU);
                 if (lstResult.Count() == 0)
                 {
                     response.Messages = new List<string> { "INF0001" };
@@ -2048,7 +2122,7 @@ namespace WcfLanlanixCart
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
 
-                List<Product> lstResult = new Product().GetProductsByPhoneticSearchAPIS(request.Argument, request.IDProductCategory);
+                List<Lanlanix.BLBomba.Product.Product> lstResult = new Lanlanix.BLBomba.Product.Product().GetProductsByPhoneticSearchAPIS(request.Argument, request.IDProductCategory);
                 if (lstResult.Count() == 0)
                 {
                     response.Messages = new List<string> { "INF0001" };
@@ -2191,20 +2265,18 @@ namespace WcfLanlanixCart
             try
             {
                 List<InfoArticulo> loArticulo = new List<InfoArticulo>();
-                Cart Cart1 = new Cart();
+                Lanlanix.BLCart.Cart.Cart Cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
-                if (Cart1 == null)
+                if (Cart == null)
                 {
                     response.IsValid = false;
                     response.Messages = new List<string> { "CARVAL0001" };
                     return response;
                 }
 
-                Cart Cart = Cart.LoadCartById<Cart>(CartIndent.IdCart);
-
                 response.Messages.AddRange(Cart.ValidateCart());
 
-                Cart = Cart.UpdateCartInfoWithExtraInfo(CartIndent.IdCart, true);
+                Cart = Lanlanix.BLCart.Cart.Cart.UpdateCartInfoWithExtraInfo(CartIndent.IdCart, true);
                 response.IsValid = response.Messages.Count > 0 ? false : true;
                 response.Parameters = ResponseObject.Serialize(Cart);
                 return response;
@@ -2228,7 +2300,7 @@ namespace WcfLanlanixCart
             try
             {
                 List<InfoArticulo> loArticulo = new List<InfoArticulo>();
-                Cart Cart = new Cart();
+                Lanlanix.BLCart.Cart.Cart Cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
                 if (Cart == null)
                 {
@@ -2237,9 +2309,7 @@ namespace WcfLanlanixCart
                     return response;
                 }
 
-                Cart.LoadCartById<Cart>(CartIndent.IdCart);
-
-                Cart = Cart.UpdateCartInfoWithExtraInfo(CartIndent.IdCart, true);
+                Cart = Lanlanix.BLCart.Cart.Cart.UpdateCartInfoWithExtraInfo(CartIndent.IdCart, true);
                 response.IsValid = response.Messages.Count > 0 ? false : true;
                 response.Parameters = ResponseObject.Serialize(Cart.ProductQueue);
                 return response;
@@ -2263,8 +2333,8 @@ namespace WcfLanlanixCart
             try
             {
                 List<InfoArticulo> loArticulo = new List<InfoArticulo>();
-                Cart Cart = new Cart();
-                Cart = Cart.LoadCartById<Cart>(CartIndent.IdCart);
+                Lanlanix.BLCart.Cart.Cart Cart = new Lanlanix.BLCart.Cart.Cart();
+                Cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
                 if (Cart == null)
                 {
@@ -2272,7 +2342,7 @@ namespace WcfLanlanixCart
                     response.Messages = new List<string> { "CARVAL0001" };
                     return response;
                 }
-                Cart = Cart.SetCartExtraInfo(Cart);
+                Cart = Lanlanix.BLCart.Cart.Cart.SetCartExtraInfo(Cart);
                 response.IsValid = response.Messages.Count > 0 ? false : true;
                 response.Parameters = ResponseObject.Serialize(Cart);
                 return response;
@@ -2526,7 +2596,7 @@ namespace WcfLanlanixCart
                     return response;
                 }
 
-                Cart cart = Cart.LoadCartById<Cart>(Guid.Parse(cartId));
+                Lanlanix.BLCart.Cart.Cart cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(Guid.Parse(cartId));
                 response.IsValid = true;
 
                 if (cart == null)
@@ -2540,7 +2610,7 @@ namespace WcfLanlanixCart
                 cart.UpdateCartToDB();
 
                 response.Messages = new List<string> { "OK0001" };
-                if (isRequested == "false")
+                if (!_isRequested)
                 {
                     Lanlanix.BLPrilevo.CartProcess.CartCheckoutPrilevo.CleanExternalDiscountResponse(_cartId);
                 }

@@ -37,7 +37,7 @@ namespace WcfLanlanixCart
         [OperationContract]
         Lanlanix.BLCart.Cart.SatisfactionSurvey getSatisfactionSurvey();
         [OperationContract]
-        Product getPrilevoProduct();
+        Lanlanix.BLBomba.Product.Product getPrilevoProduct();
         [OperationContract]
         Exchange getPrilevoExchange();
 
@@ -169,10 +169,7 @@ namespace WcfLanlanixCart
               ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetProductInventoryII(SearchInventory response);
 
-        /// <summary>
-        /// This member has WebInvoke but no OperationContract, so WCF does not expose it as an
-        /// operation of the contract and its POST route is never served.
-        /// </summary>
+        [OperationContract]
         [WebInvoke(Method = "POST",
             UriTemplate = "AddAddressToCart/",
             RequestFormat = WebMessageFormat.Json,
@@ -236,29 +233,23 @@ namespace WcfLanlanixCart
         ResponseObject SavePurchaseRating(SurveyPurchaseRating request);
 
         /// <summary>
-        /// Without OperationContract this WebGet route is not part of the contract and is not
-        /// reachable; the four path segments all arrive as strings.
+        /// The four path segments all arrive as strings.
         /// </summary>
+        [OperationContract]
         [WebGet(
       UriTemplate = "GetAllReducedProductsByFilter/{IDProductCategory}/{IdShop}/{IdDeliveryMethod}/{FilterTop}",
       RequestFormat = WebMessageFormat.Json,
       ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetAllReducedProductsByFilter(string IDProductCategory, string IdShop, string IdDeliveryMethod, string FilterTop);
 
-        /// <summary>
-        /// Like the members around it, this lacks OperationContract, so the WebInvoke attribute
-        /// alone does not publish it.
-        /// </summary>
+        [OperationContract]
         [WebInvoke(Method = "POST",
         UriTemplate = "GetAllActiveReducedProductByCategoryAndBrand",
         RequestFormat = WebMessageFormat.Json,
         ResponseFormat = WebMessageFormat.Json)]
         ResponseObject GetAllActiveReducedProductByCategoryAndBrand(SearchProductRequest request);
 
-        /// <summary>
-        /// No OperationContract here either, so this POST route is not exposed even though its
-        /// template and formats are set.
-        /// </summary>
+        [OperationContract]
         [WebInvoke(Method = "POST",
         UriTemplate = "GetProductsByPhoneticSearchAPIS",
         RequestFormat = WebMessageFormat.Json,

@@ -16,11 +16,16 @@ namespace Stubs
             { "/fac/", CardGateway.Handle },
             { "/powertranz/", CardGateway.Handle },
             { "/uber/", Uber.Handle },
+            { "/google/", GoogleDistance.Handle },
+            { "/recommendations/", Recommendations.Handle },
+            { "/prilevo/", Prilevo.Handle },
         };
 
         public static void Main(string[] args)
         {
             int port = int.Parse(args[0]);
+            // The SOAP inventory bus is a WCF host of its own, one port above.
+            InventoryBus.Start(port + 1);
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();

@@ -132,3 +132,38 @@ namespace Lanlanix.BLCart.Setting.SynchSkus
     {
     }
 }
+
+namespace Lanlanix.BLCart.ECOMMERCE.Models
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace Lanlanix.BLCart.Exception
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace Lanlanix.BLCart.Cart.Purchase.Shipping
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace Lanlanix.BLCart.CartItem
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace Lanlanix.BLCart.Coupon
+{
+    public static class NamespaceMarker
+    {
+    }
+}

@@ -20,3 +20,17 @@ namespace BLEcommerce.Product
     {
     }
 }
+
+namespace BLEcommerce.DAL.CartDAL
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
+namespace BLEcommerce.DAL.CartDAL.DAO.Model
+{
+    public static class NamespaceMarker
+    {
+    }
+}

@@ -81,5 +81,20 @@ namespace Lanlanix.DALCart
         public DbSet<Lanlanix.BLCart.Cart.Purchase.Tax.Tax> Taxes { get; set; }
         public DbSet<Lanlanix.BLCart.Cart.Purchase.PaymentMethod.Credomatic.SavedCard> SavedCards { get; set; }
         public DbSet<Lanlanix.BLCart.Client.ClientFullEntity> Clients { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientCoupon> ClientCoupons { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientAddress.ClientAddress> ClientAddresses { get; set; }
+        public DbSet<Lanlanix.BLCart.Promotion.Coupon.GiftCertificate> GiftCertificates { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.SatisfactionSurvey> SatisfactionSurveys { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.SurveyPurchaseRating> SurveyPurchaseRatings { get; set; }
+        public DbSet<Lanlanix.BLPrilevo.NPS.NPS> NPSAnswers { get; set; }
+        public DbSet<Lanlanix.BLPrilevo.Model.Exchange> Exchanges { get; set; }
+        public DbSet<Lanlanix.BLPrilevo.Model.TempInventory> TempInventories { get; set; }
+        public DbSet<Lanlanix.BLPrilevo.Model.TempShopInventory> TempShopInventories { get; set; }
+        public DbSet<Lanlanix.BLBomba.Exchange.RedemptionRule> RedemptionRules { get; set; }
+        public DbSet<Lanlanix.BLBomba.Inventory.DeletedProductCartWithoutInventory> DeletedProductsCartWithoutInventory { get; set; }
+        public DbSet<Lanlanix.BLBomba.SatisfactionPurchaseSurvey.SurveyQuestion> SurveyQuestions { get; set; }
+        public DbSet<Lanlanix.BLBomba.SatisfactionPurchaseSurvey.SurveyAnswer> SurveyAnswers { get; set; }
+        public DbSet<QueuedEmail> EmailQueue { get; set; }
+        public DbSet<DeliveryStatus> DeliveryStatuses { get; set; }
     }
 }

@@ -41,3 +41,10 @@ namespace Lanlanix.Shared.Product.ProductsSets
     {
     }
 }
+
+namespace Lanlanix.Shared.Tools
+{
+    public static class NamespaceMarker
+    {
+    }
+}

@@ -372,7 +372,7 @@ namespace Lanlanix.BLCart.Cart
             }
         }
 
-        // Subtotal, impuestos de cada producto, envío (área de entrega y envío externo), descuento de ciudadano de oro, cupones y total
+        // Subtotal, impuestos de cada producto, envío (área de entrega y envío externo), descuento de ciudadano de oro, cupones, descuentos de Dokka y total
         internal void Totals()
         {
             foreach (var line in ProductQueue)
@@ -383,7 +383,7 @@ namespace Lanlanix.BLCart.Cart
             info.ShippingCost = (Address == null ? 0 : Address.DeliveryCost) + info.ExternalShippingCost;
             info.Discount = info.IsSeniorDiscountApplied ? Math.Round(info.SubTotal * Lanlanix.BLCart.Setting.Settings.SeniorDiscountPercent / 100, 2) : 0;
             info.CouponDiscount = info.GiftCertificateCouponList == null ? 0 : info.GiftCertificateCouponList.Sum(c => c.Amount);
-            info.Total = Math.Max(0, info.SubTotal + info.Taxes + info.ShippingCost - info.Discount - info.CouponDiscount);
+            info.Total = Math.Max(0, info.SubTotal + info.Taxes + info.ShippingCost - info.Discount - info.CouponDiscount - info.ExternalDiscount);
         }
 
         // Precios y datos del catálogo en cada línea, con el precio de los combos aplicados; marca si algún precio cambió
@@ -421,7 +421,13 @@ namespace Lanlanix.BLCart.Cart
         public static Cart UpdateCartInfoWithExtraInfo(Guid idCart, bool persist)
         {
             var cart = UpdateCartInfo(idCart, persist);
-            if (cart != null && cart.Address != null)
+            return cart == null ? null : SetCartExtraInfo(cart);
+        }
+
+        // Solo los nombres de la tienda y del método de entrega, sin recalcular
+        public static Cart SetCartExtraInfo(Cart cart)
+        {
+            if (cart.Address != null)
                 using (var db = new LanlanixBaseCartEntities())
                 {
                     cart.ShopName = db.Shops.Where(s => s.IDShop == cart.Address.IdShop).Select(s => s.Name).FirstOrDefault();
@@ -519,7 +525,7 @@ namespace Lanlanix.BLCart.Cart
                 card.Decript3dSecure();
                 return card;
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 return null;
             }
@@ -764,7 +770,7 @@ namespace Lanlanix.BLCart.Cart
                 if (purchase == null)
                     return false;
                 purchase.Status = CatalogPurchase.Cancelled;
-                purchase.CreateProgId = source.ToString();
+                purchase.UpdateProgId = source.ToString();
                 db.SaveChanges();
                 idCart = purchase.IdCart;
             }

@@ -155,6 +155,7 @@ namespace Lanlanix.BLCart.Cart.Client.ClientAddress
     public class CartAddress
     {
         public int IdClientAddress { get; set; }
+        public int? IdDeliveryArea { get; set; }
         public int IdDeliveryMethod { get; set; }
         public int IdShop { get; set; }
         public int IdAddressProvince { get; set; }
@@ -246,8 +247,11 @@ namespace Lanlanix.BLCart.Cart.Purchase.PaymentMethod
         public string ExpirationDate { get; set; }
         public string CardName { get; set; }
 
+        // Sin texto (el pago que vuelve de FAC) no hay tarjeta que leer
         public void Decript3dSecure()
         {
+            if (string.IsNullOrEmpty(Text))
+                return;
             var card = ResponseObject.Deserialize<CreditCard>(Lanlanix.BLCart.Setting.Encryption.DecryptData(Text, Key));
             InvoiceNumber = card.InvoiceNumber;
             CardHolder = card.CardHolder;

@@ -28,6 +28,11 @@ namespace Lanlanix.BLCart.Cart.Purchase
         public decimal ShippingCost { get; set; }
         public decimal Discount { get; set; }
         public decimal CouponDiscount { get; set; }
+        // Descuentos de Dokka: la respuesta guardada y el monto aplicado
+        public string ExternalDiscountResponse { get; set; }
+        public decimal ExternalDiscount { get; set; }
+        // Detalle por línea de los descuentos de los cupones
+        public List<Lanlanix.BLBomba.srv_Discount.InfoArticulo> CouponDiscountDetail { get; set; }
         public decimal Total { get; set; }
 
         // Guarda la respuesta de la pasarela para la compra

@@ -41,6 +41,8 @@ namespace Lanlanix.BLCart.Product
         public decimal ExchangePrice { get; set; }
         public int Views { get; set; }
         public int Sales { get; set; }
+        // Presentación para el inventario (Lanlanix.Shared.Constants.SkuType); vacía es caja
+        public int? SkuType { get; set; }
 
         [NotMapped]
         public decimal Price { get; set; }
@@ -281,6 +283,28 @@ namespace Lanlanix.BLCart.Product
                 var skus = db.ProductAttributes.Where(a => a.IDProduct == product.IDProduct && a.IsActive && a.SKU != null)
                     .OrderBy(a => a.IDProductAttribute).Select(a => a.SKU).ToList();
                 return skus.Count == 0 ? product.SKU : string.Join(",", skus);
+            }
+        }
+
+        // Presentación del SKU (Constants.SkuType): la de la variante o la del producto, caja si no tiene; 0 si no existe
+        public static int ValidateSkuType(string sku)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var attribute = db.ProductAttributes.FirstOrDefault(a => a.SKU == sku);
+                if (attribute != null && attribute.SkuType.HasValue)
+                    return attribute.SkuType.Value;
+                var product = BySku(db, db.Products, sku).FirstOrDefault();
+                return product == null ? 0 : product.SkuType ?? (int)Lanlanix.Shared.Constants.SkuType.Box;
+            }
+        }
+
+        // El SKU es de un producto activo
+        public static bool VerifyProductSkuExists(string sku)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return BySku(db, db.Products.Where(p => p.Status == ActiveStatus), sku).Any();
             }
         }
 

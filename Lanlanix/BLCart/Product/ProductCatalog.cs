@@ -21,6 +21,8 @@ namespace Lanlanix.BLCart.Product
         public string SKU { get; set; }
         public decimal? Price { get; set; }
         public bool IsActive { get; set; }
+        // Presentación para el inventario (Lanlanix.Shared.Constants.SkuType)
+        public int? SkuType { get; set; }
     }
 
     /// <summary>

@@ -23,6 +23,9 @@ namespace Lanlanix.BLCart.Purchase
         public string Gateway { get; set; }
         public int Source { get; set; }
         public byte Status { get; set; }
+        // Estado de entrega (tabla DeliveryStatuses); la compra empieza en 1, recibida
+        public int DeliveryStatus { get; set; } = 1;
+        public bool SentToPrilevo { get; set; }
         public bool Stocked { get; set; }
         public bool AuthorizedPreorder { get; set; }
         public bool Authorized { get; set; }
@@ -42,6 +45,8 @@ namespace Lanlanix.BLCart.Purchase
         public DateTime PurchaseDate { get; set; }
         public string CreateUserId { get; set; }
         public string CreateProgId { get; set; }
+        public string UpdateUserId { get; set; }
+        public string UpdateProgId { get; set; }
         [NotMapped]
         public List<PurchaseDetail> Details { get; set; }
 

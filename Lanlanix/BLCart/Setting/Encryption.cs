@@ -73,7 +73,7 @@ namespace Lanlanix.BLCart.Setting
                 expired = DateTime.Parse(parts[1], CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind) < DateTime.UtcNow;
                 return parts[0];
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 return "";
             }

@@ -114,6 +114,28 @@ namespace Lanlanix.BLCart.Setting
             get { return int.Parse(BLEcommerce.Config.Settings.getConfigValue("MaxCardNumXDay")); }
         }
 
+        // Distancias de Google para escoger la tienda más cercana
+        public static bool AllowDistanceMatrix
+        {
+            get { return ConfigFlag("AllowDistanceMatrix"); }
+        }
+
+        public static string Base64Decode(string value)
+        {
+            return System.Text.Encoding.UTF8.GetString(System.Convert.FromBase64String(value));
+        }
+
+        // POST del JSON a un método de los servicios (ServicesBaseUrl + método) y su ResponseObject
+        public static ResponseObject CallPostServiceMethod(string json, string method)
+        {
+            using (var client = new System.Net.WebClient())
+            {
+                client.Encoding = System.Text.Encoding.UTF8;
+                client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/json";
+                return ResponseObject.Deserialize<ResponseObject>(client.UploadString(System.Configuration.ConfigurationManager.AppSettings["ServicesBaseUrl"] + method, json));
+            }
+        }
+
         private static decimal ConfigDecimal(string key)
         {
             return decimal.Parse(BLEcommerce.Config.Settings.getConfigValue(key), CultureInfo.InvariantCulture);

@@ -79,6 +79,24 @@ namespace Lanlanix.BLCart.Shop
             }
         }
 
+        // Nombre y dirección de la tienda; vacíos si no existe
+        public static string[] GetShopDataByCode(string code)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var shop = db.Shops.FirstOrDefault(s => s.Code == code);
+                return shop == null ? new[] { "", "" } : new[] { shop.Name, shop.Address };
+            }
+        }
+
+        public static bool ValidateShopExistsByCode(string code)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.Shops.Any(s => s.Code == code && s.IsActive);
+            }
+        }
+
         public static bool CheckShopType(int idShop, int idShopType)
         {
             using (var db = new LanlanixBaseCartEntities())

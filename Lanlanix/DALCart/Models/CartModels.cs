@@ -98,4 +98,28 @@ namespace Lanlanix.DALCart.Models
         public string CreateProgId { get; set; }
         public DateTime CreateDate { get; set; }
     }
+
+    /// <summary>
+    /// Correo en cola para enviar.
+    /// </summary>
+    public class QueuedEmail
+    {
+        [Key]
+        public int IDQueuedEmail { get; set; }
+        public string To { get; set; }
+        public string Subject { get; set; }
+        public string Body { get; set; }
+        public bool Sent { get; set; }
+        public DateTime CreateDate { get; set; }
+    }
+
+    /// <summary>
+    /// Estado de entrega de una compra.
+    /// </summary>
+    public class DeliveryStatus
+    {
+        [Key]
+        public int IDDeliveryStatus { get; set; }
+        public string Name { get; set; }
+    }
 }

@@ -79,6 +79,19 @@ namespace Lanlanix.BLCart.Product.Combos
             return ValidateComboProduct(sku, quantity, idCart, comboQuantity, idCombo, isItForCombo);
         }
 
+        // La línea de combo se puede revisar en la tienda de la dirección del carrito: esa tienda vende el producto del SKU
+        public static bool ValidateAddressProduct(string sku, Guid idCart)
+        {
+            var cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(idCart);
+            if (cart == null || cart.Address == null || cart.Address.IdShop == 0)
+                return false;
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.ProductShops.Any(s => s.IDShop == cart.Address.IdShop
+                    && db.Products.Any(p => p.IDProduct == s.IDProduct && (p.SKU == sku || db.ProductAttributes.Any(a => a.IDProduct == p.IDProduct && a.SKU == sku))));
+            }
+        }
+
         // Aplica al carrito el precio del paquete idCombo de cada SKU (uno, o una lista JSON) cuyas unidades son del mismo SKU;
         // false si alguno no tiene el paquete
         public static bool ProcessExternalCombos(string skus, string idCart, int idCombo)
