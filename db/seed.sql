@@ -217,3 +217,6 @@ INSERT INTO "ClientAddresses" ("IDClientAddress", "IDClient", "Name", "Address",
  (1, 1, 'Casa', 'Del parque de Escazú 200 m norte', 1, 102, 10201, 9.9187, -84.1390, true),
  (2, 2, 'Oficina', 'Avenida 2, San José', 1, 101, 10101, 9.9330, -84.0800, true);
 SELECT setval(pg_get_serial_sequence('"ClientAddresses"', 'IDClientAddress'), 2);
+
+-- Prilevo: colones per mile.
+INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES ('MilesColonValue', '10');

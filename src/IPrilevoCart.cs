@@ -41,7 +41,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "CartCheckout/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject CartCheckout(Lanlanix.BLCart.Cart.CartRequest CartInfo);
+        Lanlanix.Shared.Request.ResponseObject CartCheckout(CartRequest CartInfo);
 
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "OrderConfirm/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject CartCheckout3DSecure(Lanlanix.BLCart.Cart.CartRequest CartCheckout);
+        Lanlanix.Shared.Request.ResponseObject CartCheckout3DSecure(CartRequest CartCheckout);
 
         /// <summary>
         /// This shares the CartRequest body shape with the other checkout confirmations. Only the
@@ -58,7 +58,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "OrderConfirmFAC/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject OrderConfirmFAC(Lanlanix.BLCart.Cart.CartRequest CartCheckout);
+        Lanlanix.Shared.Request.ResponseObject OrderConfirmFAC(CartRequest CartCheckout);
 
         /// <summary>
         /// This is the miles payment path. It takes the same CartRequest contract as the card
@@ -66,7 +66,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "MilesPaymentCheckout/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject MilesPaymentCheckout(Lanlanix.BLCart.Cart.CartRequest CartCheckout);
+        Lanlanix.Shared.Request.ResponseObject MilesPaymentCheckout(CartRequest CartCheckout);
 
         /// <summary>
         /// This is a further confirmation route on the same CartRequest body. Keep the template
@@ -74,7 +74,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "OrderConfirmPowerTranz/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject OrderConfirmPowerTranz(Lanlanix.BLCart.Cart.CartRequest CartCheckout);
+        Lanlanix.Shared.Request.ResponseObject OrderConfirmPowerTranz(CartRequest CartCheckout);
 
 
 
@@ -158,11 +158,9 @@ namespace WcfLanlanixCart
         [WebInvoke(UriTemplate = "GetProductInventoryJSON/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         Lanlanix.Shared.Request.ResponseObject GetProductInventoryJSON(Lanlanix.BLPrilevo.Inventory.SearchInventory response);
 
-        /// <summary>
-        /// This has no [OperationContract], so this route is not served.
-        /// </summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "AddAddressToCart/", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject AddAddressToCart(Lanlanix.BLCart.Cart.CartRequest CartAddress);
+        Lanlanix.Shared.Request.ResponseObject AddAddressToCart(CartRequest CartAddress);
 
 
         [OperationContract]
@@ -217,29 +215,27 @@ namespace WcfLanlanixCart
         Lanlanix.Shared.Request.ResponseObject SavePurchaseRating(Lanlanix.BLCart.Cart.SurveyPurchaseRating request);
 
         /// <summary>
-        /// This has no [OperationContract], so it is not served. If exposed, all four segments
-        /// would be required strings.
+        /// All four segments are required strings.
         /// </summary>
+        [OperationContract]
         [WebGet(UriTemplate = "GetAllReducedProductsByFilter/{IDProductCategory}/{IdShop}/{IdDeliveryMethod}/{FilterTop}", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         Lanlanix.Shared.Request.ResponseObject GetAllReducedProductsByFilter(string IDProductCategory, string IdShop, string IdDeliveryMethod, string FilterTop);
 
-        /// <summary>
-        /// This has no [OperationContract], so it is not served.
-        /// </summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "GetAllActiveReducedProductByCategoryAndBrand", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetAllActiveReducedProductByCategoryAndBrand(Lanlanix.BLPrilevo.Product.Product_BL.SearchProductRequest request);
+        Lanlanix.Shared.Request.ResponseObject GetAllActiveReducedProductByCategoryAndBrand(SearchProductRequest request);
 
         /// <summary>
-        /// This has no [OperationContract], so it is not served. It shares SearchProductRequest
-        /// with the method above.
+        /// It shares SearchProductRequest with the method above.
         /// </summary>
+        [OperationContract]
         [WebInvoke(UriTemplate = "GetProductsByPhoneticSearchAPIS", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetProductsByPhoneticSearchAPIS(Lanlanix.BLPrilevo.Product.Product_BL.SearchProductRequest request);
+        Lanlanix.Shared.Request.ResponseObject GetProductsByPhoneticSearchAPIS(SearchProductRequest request);
 
         //GetRecommendedProductsBySku
         [OperationContract]
         [WebInvoke(UriTemplate = "GetRecommendedProductsBySku", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetRecommendedProductsBySku(Lanlanix.BLPrilevo.Product.Recommended.RecommendedProductRequest request);
+        Lanlanix.Shared.Request.ResponseObject GetRecommendedProductsBySku(RecommendedProductRequest request);
 
         /// <summary>
         /// This shares RecommendedProductRequest with the by-sku and log routes. Which fields must
@@ -247,14 +243,14 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "GetRecommendedProductsByIDCart", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetRecommendedProductsByIDCart(Lanlanix.BLPrilevo.Product.Recommended.RecommendedProductRequest request);
+        Lanlanix.Shared.Request.ResponseObject GetRecommendedProductsByIDCart(RecommendedProductRequest request);
 
         /// <summary>
         /// The insert uses the same request type as the recommendation lookups.
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "InsertRecommendedProductLog", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject InsertRecommendedProductLog(Lanlanix.BLPrilevo.Product.Recommended.RecommendedProductRequest request);
+        Lanlanix.Shared.Request.ResponseObject InsertRecommendedProductLog(RecommendedProductRequest request);
 
 
         /// <summary>
@@ -263,17 +259,17 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "GetCartSummary", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetCartSummary(Lanlanix.BLCart.Cart.CartRequest CartIndent);
+        Lanlanix.Shared.Request.ResponseObject GetCartSummary(CartRequest CartIndent);
 
 
         [OperationContract]
         [WebInvoke(UriTemplate = "GetProductsSummary", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetProductsSummary(Lanlanix.BLCart.Cart.CartRequest CartIndent);
+        Lanlanix.Shared.Request.ResponseObject GetProductsSummary(CartRequest CartIndent);
         
         
         [OperationContract]
         [WebInvoke(UriTemplate = "GetLightCartSummary", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject GetLightCartSummary(Lanlanix.BLCart.Cart.CartRequest CartIndent);
+        Lanlanix.Shared.Request.ResponseObject GetLightCartSummary(CartRequest CartIndent);
         
         /// <summary>
         /// There are six required path segments, all strings. Quantity and the IDs are parsed after
@@ -289,7 +285,7 @@ namespace WcfLanlanixCart
         /// </summary>
         [OperationContract]
         [WebInvoke(UriTemplate = "ValidateAddGiftCertificateCuponToCartPOST", RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        Lanlanix.Shared.Request.ResponseObject ValidateAddGiftCertificateCuponToCartPOST(Lanlanix.BLCart.Cart.CouponRequest request);
+        Lanlanix.Shared.Request.ResponseObject ValidateAddGiftCertificateCuponToCartPOST(CouponRequest request);
 
         /// <summary>
         /// Coupons are applied to the cart named by IDCart through a GET. Repeated fetches repeat

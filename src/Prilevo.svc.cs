@@ -810,7 +810,8 @@ namespace WcfLanlanixCart
                                 int ii = 0;
                                 if (shopPoints != null && shopPoints.Count > 0)
                                 {
-                                    foreach (var shopAlias in shopPoints.Where(a => a.URL != null && a.URL != ""))
+                                    shopPoints = shopPoints.Where(a => a.URL != null && a.URL != "").ToList();
+                                    foreach (var shopAlias in shopPoints)
                                     {
                                         ServicePointManager.Expect100Continue = true;
                                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -1019,7 +1020,8 @@ namespace WcfLanlanixCart
                                 int ii = 0;
                                 if (shopPoints != null && shopPoints.Count > 0)
                                 {
-                                    foreach (var shopAlias in shopPoints.Where(a => a.URL != null && a.URL != ""))
+                                    shopPoints = shopPoints.Where(a => a.URL != null && a.URL != "").ToList();
+                                    foreach (var shopAlias in shopPoints)
                                     {
                                         ServicePointManager.Expect100Continue = true;
                                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -1610,6 +1612,77 @@ namespace WcfLanlanixCart
             }
         }
 
+        public Lanlanix.Shared.Request.ResponseObject SaveClient(Lanlanix.Shared.Request.ResponseObject response)
+        {
+            return SaveClientData(response, false, false);
+        }
+
+        public Lanlanix.Shared.Request.ResponseObject SaveEncryptedClient(Lanlanix.Shared.Request.ResponseObject response)
+        {
+            return SaveClientData(response, true, false);
+        }
+
+        public Lanlanix.Shared.Request.ResponseObject SaveEncryptedClientCoupon(Lanlanix.Shared.Request.ResponseObject response)
+        {
+            return SaveClientData(response, true, true);
+        }
+
+        /// <summary>
+        /// Registra o actualiza el cliente que viene en Parameters (cifrado con Encryption en las variantes Encrypted);
+        /// la variante Coupon registra además su cupón de bienvenida. Si un paso falla después de guardar, se revierte.
+        /// </summary>
+        private Lanlanix.Shared.Request.ResponseObject SaveClientData(Lanlanix.Shared.Request.ResponseObject response, bool pEncrypted, bool pWithCoupon)
+        {
+            Lanlanix.Shared.Request.ResponseObject loReturn = new Lanlanix.Shared.Request.ResponseObject();
+            loReturn.IsValid = false;
+            loReturn.WithErrors = false;
+            bool IsNew = false;
+            ClientFullEntity TempData = null;
+            SaveClientResult lvResult = null;
+            try
+            {
+                string clientJson = response.Parameters == null ? "" : response.Parameters.ToString();
+                if (pEncrypted)
+                {
+                    clientJson = Lanlanix.BLCart.Setting.Encryption.DecryptData(clientJson);
+                }
+                ClientFullEntity client = ResponseObject.Deserialize<ClientFullEntity>(clientJson);
+                List<string> errors = ClientFullEntity.ValidateEntityData(client, pWithCoupon);
+                if (errors.Count > 0)
+                {
+                    loReturn.Messages = errors;
+                    return loReturn;
+                }
+
+                TempData = ClientFullEntity.GetClientFullData(client.IDClient);
+                IsNew = TempData == null;
+                lvResult = client.ClientToSave(response.ProgId, response.UserId).Save(response.ProgId, response.UserId);
+
+                if (pWithCoupon && !ClientFullEntity.AddClientCoupon(lvResult.Client.IDClient, client.Coupon))
+                {
+                    RollbackClient(IsNew, TempData, lvResult, "CLICPN0001", response);
+                    loReturn.Messages = new List<string> { "CLICPN0001" };
+                    return loReturn;
+                }
+
+                lvResult.Client.PasswordHash = null;
+                loReturn.IsValid = true;
+                loReturn.Messages = new List<string> { "OK0001" };
+                loReturn.Parameters = ResponseObject.Serialize(lvResult.Client);
+                return loReturn;
+            }
+            catch (Exception ex)
+            {
+                if (lvResult != null)
+                {
+                    RollbackClient(IsNew, TempData, lvResult, ex.Message, response);
+                }
+                new ErrorHandler().ErrorLog(ex, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                loReturn = loReturn.ErrorResponseResult(loReturn);
+                return loReturn;
+            }
+        }
+
         private void RollbackClient(bool IsNew, ClientFullEntity TempData, SaveClientResult lvResult, string pError, Lanlanix.Shared.Request.ResponseObject response)
         {
             try
@@ -2047,14 +2120,14 @@ namespace WcfLanlanixCart
             {
                 List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> _productsDiscount = new List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>();
                 Lanlanix.BLCart.Cart.Cart BussinessCart = new Lanlanix.BLCart.Cart.Cart();
-                if (BussinessCart == null)
+                Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
+                if (temp == null)
                 {
                     response.IsValid = false;
                     response.Messages = new List<string>() { "CARVAL0001" };
                     return response;
                 }
 
-                Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
                 string tempSer = ResponseObject.Serialize<Lanlanix.BLCart.Cart.Cart>(temp);
 
                 response.Messages.AddRange(temp.ValidateCart());
@@ -2085,17 +2158,17 @@ namespace WcfLanlanixCart
                 List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> _productsDiscount = new List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>();
 
                 Lanlanix.BLCart.Cart.Cart BussinessCart = new Lanlanix.BLCart.Cart.Cart();
-                if (BussinessCart == null)
+                Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
+                if (temp == null)
                 {
                     response.IsValid = false;
                     response.Messages = new List<string>() { "CARVAL0001" };
                     return response;
                 }
 
-                Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
                 response.IsValid = response.Messages.Count > 0 ? false : true;
-                response.Parameters = ResponseObject.Serialize<List<Lanlanix.BLCart.Cart.Product.CartProduct>>(BussinessCart.ProductQueue);
+                response.Parameters = ResponseObject.Serialize<List<Lanlanix.BLCart.Cart.Product.CartProduct>>(temp.ProductQueue);
                 return response;
             }
             catch (Exception e)
@@ -2415,7 +2488,7 @@ namespace WcfLanlanixCart
 
                 result.Messages = new List<string>() { "OK0001" };
 
-                if (isRequested == "false")
+                if (!res)
                 {
                     CartCheckoutPrilevo.CleanExternalDiscountResponse(cardI);
                 }

@@ -19,6 +19,7 @@ namespace Stubs
             { "/google/", GoogleDistance.Handle },
             { "/recommendations/", Recommendations.Handle },
             { "/prilevo/", Prilevo.Handle },
+            { "/miles/", Miles.Handle },
         };
 
         public static void Main(string[] args)

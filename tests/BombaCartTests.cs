@@ -14,7 +14,7 @@ namespace Lanlanix.Tests
     {
         const string B = "BombaCart.svc/";
 
-        static JObject Call(string service, string operation, object body)
+        internal static JObject Call(string service, string operation, object body)
         {
             return PostJson(service + operation, JObject.FromObject(body).ToString());
         }
@@ -25,7 +25,7 @@ namespace Lanlanix.Tests
         }
 
         // A cart of the client with these lines (SKU, quantity), through Cart.svc
-        static Guid NewCart(int client, params object[] lines)
+        internal static Guid NewCart(int client, params object[] lines)
         {
             var cart = (Guid)Payload(Call("Cart.svc/", "GetOrCreateCart", new { IdCart = Guid.NewGuid(), IdClient = client }))["IdCart"];
             for (int i = 0; i < lines.Length; i += 2)

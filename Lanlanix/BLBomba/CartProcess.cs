@@ -16,6 +16,7 @@ namespace Lanlanix.BLBomba.CartProcess
     /// <summary>
     /// Carrito de la tienda en línea: el pago que vuelve de FAC o PowerTranz, los certificados de regalo y el envío de las compras a Prilevo.
     /// </summary>
+    [System.Xml.Serialization.XmlType("BombaCartCheckoutPrilevo")]
     public class CartCheckoutPrilevo : Lanlanix.BLCart.Cart.Cart
     {
         public bool IsValid { get; set; }

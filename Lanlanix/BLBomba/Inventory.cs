@@ -40,7 +40,7 @@ namespace Lanlanix.BLBomba.Inventory
     }
 
     /// <summary>
-    /// Tienda candidata para la matriz de distancias: el primer punto lleva la dirección (URL) con todos los destinos en orden.
+    /// Tienda candidata y la dirección (URL) de la matriz de distancias hasta ella.
     /// </summary>
     public class InventoryShopsResponse
     {
@@ -103,9 +103,8 @@ namespace Lanlanix.BLBomba.Inventory
                 return false;
             using (var db = new LanlanixBaseCartEntities())
             {
-                row.IDDeletedProductCartWithoutInventory = 0;
-                row.CreateDate = DateTime.Now;
-                db.DeletedProductsCartWithoutInventory.Add(row);
+                db.DeletedProductsCartWithoutInventory.Add(new DeletedProductCartWithoutInventory
+                    { IDCart = row.IDCart, Sku = row.Sku, Quantity = row.Quantity, ShopCode = row.ShopCode, CreateDate = DateTime.Now });
                 return db.SaveChanges() == 1;
             }
         }
@@ -135,7 +134,7 @@ namespace Lanlanix.BLBomba.Inventory
             return string.Concat(siblings.Select(s => "," + s));
         }
 
-        // Tiendas con inventario temporal del carrito; la primera lleva la URL de la matriz de distancias desde la dirección del cliente
+        // Tiendas con inventario temporal del carrito, cada una con la URL de la matriz de distancias desde la dirección del cliente
         public static List<InventoryShopsResponse> GetInventoryShopsPoints(string idCart, int idAddress)
         {
             using (var db = new LanlanixBaseCartEntities())
@@ -146,9 +145,8 @@ namespace Lanlanix.BLBomba.Inventory
                 if (address == null || shops.Count == 0)
                     return new List<InventoryShopsResponse>();
                 Func<decimal, decimal, string> point = (lat, lng) => lat.ToString(CultureInfo.InvariantCulture) + "," + lng.ToString(CultureInfo.InvariantCulture);
-                string url = ConfigurationManager.AppSettings["GoogleDistanceMatrixUrl"] + "?origins=" + point(address.Latitude, address.Longitude)
-                    + "&destinations=" + string.Join("%7C", shops.Select(s => point(s.Latitude, s.Longitude)));
-                return shops.Select((s, i) => new InventoryShopsResponse { Alias = s.Code, URL = i == 0 ? url : "" }).ToList();
+                string url = ConfigurationManager.AppSettings["GoogleDistanceMatrixUrl"] + "?origins=" + point(address.Latitude, address.Longitude) + "&destinations=";
+                return shops.Select(s => new InventoryShopsResponse { Alias = s.Code, URL = url + point(s.Latitude, s.Longitude) }).ToList();
             }
         }
 
@@ -210,11 +208,16 @@ namespace Lanlanix.BLBomba.Inventory
             }
         }
 
-        // Las líneas con nombre y precio, sin revisar existencias
+        // Las líneas con nombre y precio y, sin revisar la cantidad, las tiendas del inventario temporal del carrito que tienen el SKU
         public static List<InventoryResponse> GetProductsInventoryWithoutInventory(int idShop, int idAddress, int idDeliveryMethod, string skus, string quantities, string idCart)
         {
             var quantityList = Split(quantities);
-            return Split(skus).Select((sku, i) => Line(sku, i < quantityList.Count ? int.Parse(quantityList[i]) : 1, new List<InventoryDetail>())).ToList();
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var rows = db.TempInventories.Where(t => t.IDCart == idCart).ToList();
+                return Split(skus).Select((sku, i) => Line(sku, i < quantityList.Count ? int.Parse(quantityList[i]) : 1, rows.Where(r => r.Sku == sku)
+                    .Select(r => new InventoryDetail { ProductSKU = sku, ShopCode = r.CodigoFarmacia, ShopName = r.Farmacia, Quantity = r.Cantidad }).ToList())).ToList();
+            }
         }
 
         // Borra el inventario temporal y las distancias del carrito

@@ -11,10 +11,79 @@ using System.Text;
 namespace Lanlanix.BLPrilevo.CartProcess
 {
     /// <summary>
-    /// Carrito de Prilevo: las calificaciones de compra y los descuentos de Dokka (DokkaUrl) guardados en el carrito.
+    /// Carrito de Prilevo: el de la tienda en línea, más el pago con millas (MilesUrl), las calificaciones de compra y los
+    /// descuentos de Dokka (DokkaUrl) guardados en el carrito.
     /// </summary>
-    public class CartCheckoutPrilevo : Lanlanix.BLCart.Cart.Cart
+    public class CartCheckoutPrilevo : Lanlanix.BLBomba.CartProcess.CartCheckoutPrilevo
     {
+        // Millas que cuesta un monto: una milla por cada MilesColonValue colones, hacia arriba
+        public static int ConvertPurchaseAmountToMiles(decimal amount)
+        {
+            return (int)Math.Ceiling(amount / decimal.Parse(BLEcommerce.Config.Settings.getConfigValue("MilesColonValue"), System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        // Paga el carrito con millas: el proveedor valida el código de un solo uso (otp) del teléfono y descuenta las millas.
+        // Aprobado: la compra queda procesada y el carrito comprado; si no, Messages lleva LFMCART004
+        public void MilesPaymentCheckoutProcess(bool saveCart, string msisdn, string otp)
+        {
+            Messages = new List<string>();
+            long idPurchase = SavePurchase(Lanlanix.BLCart.Purchase.Purchase.New, "Millas", null);
+            string answer;
+            using (var client = new WebClient())
+            {
+                client.Encoding = Encoding.UTF8;
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                answer = client.UploadString(ConfigurationManager.AppSettings["MilesUrl"] + "redeem", ResponseObject.Serialize(new
+                    { Msisdn = msisdn, Otp = otp, Miles = ConvertPurchaseAmountToMiles(PurchaseInfo.TotalWithDiscount), OrderId = idPurchase.ToString() }));
+            }
+            if ((bool)Newtonsoft.Json.Linq.JObject.Parse(answer)["Ok"])
+            {
+                UpdatePurchaseStatus(idPurchase, Lanlanix.BLCart.Purchase.Purchase.Processed);
+                Lanlanix.BLCart.Cart.Purchase.PurchaseManager.UpdateFlags(Lanlanix.BLCart.Cart.Purchase.PurchaseManager.PurchaseFlags.Authorized, idPurchase, true);
+                CartStatus = 2;
+                IDPurchase = idPurchase;
+            }
+            else
+            {
+                UpdatePurchaseStatus(idPurchase, Lanlanix.BLCart.Purchase.Purchase.Declined);
+                Messages.Add("LFMCART004");
+            }
+            if (saveCart)
+                UpdateCartToDB();
+        }
+
+        // Envía a Prilevo (PrilevoUrl) la compra procesada; false si no existe o no está procesada
+        public static bool SendToPrilevoWCF(long idPurchase)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var purchase = db.Purchases.FirstOrDefault(p => p.IDPurchase == idPurchase && p.Status == Lanlanix.BLCart.Purchase.Purchase.Processed);
+                if (purchase == null)
+                    return false;
+                var details = db.PurchaseDetails.Where(d => d.IDPurchase == idPurchase).ToList();
+                using (var client = new WebClient())
+                {
+                    client.Encoding = Encoding.UTF8;
+                    client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    client.UploadString(ConfigurationManager.AppSettings["PrilevoUrl"] + "orders", ResponseObject.Serialize(new
+                        { purchase.IDPurchase, purchase.InvoiceNumber, purchase.IDClient, purchase.IdShop, purchase.Total, Details = details }));
+                }
+                purchase.SentToPrilevo = true;
+                return db.SaveChanges() == 1;
+            }
+        }
+
+        public static new Lanlanix.BLPrilevo.srv_Discount.InfoArticulo GETProductDiscountFromDB(string coupon, int idProduct, string sku, Guid idCart)
+        {
+            return ResponseObject.Deserialize<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>(ResponseObject.Serialize(
+                Lanlanix.BLBomba.CartProcess.CartCheckoutPrilevo.GETProductDiscountFromDB(coupon, idProduct, sku, idCart)));
+        }
+
+        public static void GetProductsDiscount(string idCart, List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> lines)
+        {
+            Lanlanix.BLBomba.CartProcess.CartCheckoutPrilevo.GetProductsDiscount(idCart, ResponseObject.Deserialize<List<Lanlanix.BLBomba.srv_Discount.InfoArticulo>>(ResponseObject.Serialize(lines)));
+        }
+
         // La calificación (1 a 5) de una compra del cliente; false si la compra no es suya
         public static bool SavePurchaseRating(SurveyPurchaseRating rating)
         {
@@ -81,6 +150,19 @@ namespace Lanlanix.BLPrilevo.CartProcess
             cart.PurchaseInfo.ExternalDiscountResponse = null;
             cart.PurchaseInfo.ExternalDiscount = 0;
             cart.UpdateCartToDB();
+        }
+    }
+
+    public enum CouponsListType { ActiveNonApplied = 0, Rejected = 1 }
+
+    /// <summary>
+    /// Comprobante de una compra.
+    /// </summary>
+    public class Purchase : Lanlanix.BLBomba.CartProcess.Purchase
+    {
+        public static new Purchase GetPurchaseByIDPurchase(long idPurchase)
+        {
+            return ResponseObject.Deserialize<Purchase>(ResponseObject.Serialize(Lanlanix.BLBomba.CartProcess.Purchase.GetPurchaseByIDPurchase(idPurchase)));
         }
     }
 

@@ -19,6 +19,26 @@ namespace Lanlanix.BLPrilevo.Inventory
         public int LocalCartProductId { get; set; }
         public bool NoComboForShop { get; set; }
 
+        private static List<InventoryResponse> Copy(List<Lanlanix.BLBomba.Inventory.InventoryResponse> lines)
+        {
+            return ResponseObject.Deserialize<List<InventoryResponse>>(ResponseObject.Serialize(lines));
+        }
+
+        public static new List<InventoryShopsResponse> GetInventoryShopsPoints(string idCart, int idAddress)
+        {
+            return ResponseObject.Deserialize<List<InventoryShopsResponse>>(ResponseObject.Serialize(Lanlanix.BLBomba.Inventory.InventoryResponse.GetInventoryShopsPoints(idCart, idAddress)));
+        }
+
+        public static new List<InventoryResponse> GetProductInventory(int idShop, int idAddress, int idDeliveryMethod, string skus, string quantities, string idCart)
+        {
+            return Copy(Lanlanix.BLBomba.Inventory.InventoryResponse.GetProductInventory(idShop, idAddress, idDeliveryMethod, skus, quantities, idCart));
+        }
+
+        public static new List<InventoryResponse> GetProductsInventoryWithoutInventory(int idShop, int idAddress, int idDeliveryMethod, string skus, string quantities, string idCart)
+        {
+            return Copy(Lanlanix.BLBomba.Inventory.InventoryResponse.GetProductsInventoryWithoutInventory(idShop, idAddress, idDeliveryMethod, skus, quantities, idCart));
+        }
+
         private static string Post(string path, string body)
         {
             using (var client = new WebClient())
@@ -77,7 +97,7 @@ namespace Lanlanix.BLPrilevo.Inventory
             var results = new List<InventoryResponse>();
             foreach (var line in lines)
             {
-                var found = GetProductInventory(idShop, idAddress, idDeliveryMethod, line.SellingSku(), line.Quantity.ToString(), idCart)[0];
+                var found = Lanlanix.BLBomba.Inventory.InventoryResponse.GetProductInventory(idShop, idAddress, idDeliveryMethod, line.SellingSku(), line.Quantity.ToString(), idCart)[0];
                 results.Add(new InventoryResponse
                 {
                     LocalCartProductId = line.LocalCartProductId, Sku = found.Sku, Name = found.Name, Quantity = found.Quantity,
@@ -86,5 +106,39 @@ namespace Lanlanix.BLPrilevo.Inventory
             }
             return results;
         }
+    }
+
+    public class SearchInventory : Lanlanix.BLBomba.Inventory.SearchInventory
+    {
+    }
+
+    public class InventoryShopsResponse : Lanlanix.BLBomba.Inventory.InventoryShopsResponse
+    {
+    }
+
+    public class ApiInventoryResponse : Lanlanix.BLBomba.Inventory.ApiInventoryResponse
+    {
+    }
+
+    public class DeletedProductCartWithoutInventory : Lanlanix.BLBomba.Inventory.DeletedProductCartWithoutInventory
+    {
+    }
+
+    public class GoogleApiResponse
+    {
+        public string status { get; set; }
+        public List<GoogleApiRow> rows { get; set; }
+    }
+
+    public class GoogleApiRow
+    {
+        public List<GoogleApiElement> elements { get; set; }
+    }
+
+    public class GoogleApiElement
+    {
+        public string status { get; set; }
+        public Lanlanix.BLBomba.Inventory.GoogleApiValue distance { get; set; }
+        public Lanlanix.BLBomba.Inventory.GoogleApiValue duration { get; set; }
     }
 }

@@ -10,11 +10,42 @@ using System.Text;
 namespace Lanlanix.BLPrilevo.Product
 {
     /// <summary>
-    /// Productos recomendados por el servicio de recomendaciones (RecommendationUrl). Cada respuesta es el JSON
-    /// { Message, ServiceResponse, MessagesResponse }.
+    /// Producto resumido de Prilevo, y los productos recomendados por el servicio de recomendaciones (RecommendationUrl),
+    /// cuyas respuestas son el JSON { Message, ServiceResponse, MessagesResponse }.
     /// </summary>
-    public class Product
+    public class Product : Lanlanix.BLBomba.Product.Product
     {
+        private static List<Product> Copy(List<Lanlanix.BLBomba.Product.Product> products)
+        {
+            return ResponseObject.Deserialize<List<Product>>(ResponseObject.Serialize(products));
+        }
+
+        public new List<Product> GetAllReducedProductsByFilter(short idProductCategory, int idShop, int idDeliveryMethod, int idProduct, int top)
+        {
+            return Copy(base.GetAllReducedProductsByFilter(idProductCategory, idShop, idDeliveryMethod, idProduct, top));
+        }
+
+        // Los mismos cuyo nombre o marca contiene el argumento, del producto idProduct (0 = todos)
+        public List<Product> GetAllActiveReducedProductByCategoryAndBrand(string argument, short idProductCategory, int idShop, int idDeliveryMethod, int idProduct)
+        {
+            return Copy(base.GetAllActiveReducedProductByCategoryAndBrand(argument, idProductCategory, idShop, idDeliveryMethod)).Where(p => idProduct == 0 || p.IDProduct == idProduct).ToList();
+        }
+
+        public new List<Product> GetProductsByPhoneticSearch(string argument, int idProductCategory)
+        {
+            return Copy(base.GetProductsByPhoneticSearch(argument, idProductCategory));
+        }
+
+        public new List<Product> GetProductsByPhoneticSearchAPIS(string argument, int idProductCategory)
+        {
+            return Copy(base.GetProductsByPhoneticSearchAPIS(argument, idProductCategory));
+        }
+
+        public new List<Product> PhoneticSearchReducedProductLink(string argument, int idProductCategory)
+        {
+            return Copy(base.PhoneticSearchReducedProductLink(argument, idProductCategory));
+        }
+
         private static string Call(string path, string body)
         {
             using (var client = new WebClient())

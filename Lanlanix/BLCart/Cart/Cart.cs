@@ -567,8 +567,8 @@ namespace Lanlanix.BLCart.Cart
             }
         }
 
-        // Crea la compra con las líneas del carrito
-        private long SavePurchase(byte status, string gateway, CreditCard card)
+        // Crea la compra con las líneas del carrito (y la tarjeta, si se paga con una)
+        internal long SavePurchase(byte status, string gateway, CreditCard card)
         {
             Totals();
             using (var db = new LanlanixBaseCartEntities())
@@ -578,7 +578,7 @@ namespace Lanlanix.BLCart.Cart
                     IDClient = Client.IdClient, IdCart = IdCart, Gateway = gateway, Source = SourceWebWcf, Status = status,
                     IdShop = IdShop(), IdDeliveryMethod = Address == null ? 0 : Address.IdDeliveryMethod,
                     IdPaymentMethod = PurchaseInfo.CartPaymentMethod == null ? 0 : PurchaseInfo.CartPaymentMethod.IDPaymentMethod,
-                    OnBehalf = PurchaseInfo.OnBehalf, CardMask = card.MaskedNumber(), SubTotal = PurchaseInfo.SubTotal, Taxes = PurchaseInfo.Taxes,
+                    OnBehalf = PurchaseInfo.OnBehalf, CardMask = card?.MaskedNumber(), SubTotal = PurchaseInfo.SubTotal, Taxes = PurchaseInfo.Taxes,
                     ShippingCost = PurchaseInfo.ShippingCost, Discount = PurchaseInfo.Discount + PurchaseInfo.CouponDiscount, Total = PurchaseInfo.Total,
                     PurchaseDate = DateTime.Now, CreateUserId = Client.IdClient.ToString(), CreateProgId = "WEBEC"
                 };

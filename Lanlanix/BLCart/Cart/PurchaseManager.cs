@@ -34,6 +34,11 @@ namespace Lanlanix.BLCart.Cart.Purchase
         // Detalle por línea de los descuentos de los cupones
         public List<Lanlanix.BLBomba.srv_Discount.InfoArticulo> CouponDiscountDetail { get; set; }
         public decimal Total { get; set; }
+        // El total ya lleva todos los descuentos
+        public decimal TotalWithDiscount
+        {
+            get { return Total; }
+        }
 
         // Guarda la respuesta de la pasarela para la compra
         public static bool saveCredomaticResponse(global::Credomatic.CredomaticResponse response, long idPurchase, string step, string idClient)

@@ -12,11 +12,12 @@ namespace Lanlanix.BLCart.Setting
     /// </summary>
     public static class Encryption
     {
-        private static Aes Create(string key)
+        // La llave es el SHA-256 del texto; sin hashKey, los 32 bytes UTF-8 del texto
+        private static Aes Create(string key, bool hashKey = true)
         {
             var aes = Aes.Create();
             using (var sha = SHA256.Create())
-                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes(key));
+                aes.Key = hashKey ? sha.ComputeHash(Encoding.UTF8.GetBytes(key)) : Encoding.UTF8.GetBytes(key);
             return aes;
         }
 
@@ -45,10 +46,10 @@ namespace Lanlanix.BLCart.Setting
             }
         }
 
-        internal static string DecryptData(string value, string key)
+        internal static string DecryptData(string value, string key, bool hashKey = true)
         {
             byte[] data = Convert.FromBase64String(value);
-            using (var aes = Create(key))
+            using (var aes = Create(key, hashKey))
             {
                 byte[] iv = new byte[aes.BlockSize / 8];
                 Array.Copy(data, iv, iv.Length);

@@ -80,12 +80,12 @@ namespace Lanlanix.BLCart.Shop
         }
 
         // Nombre y dirección de la tienda; vacíos si no existe
-        public static string[] GetShopDataByCode(string code)
+        public static List<string> GetShopDataByCode(string code)
         {
             using (var db = new LanlanixBaseCartEntities())
             {
                 var shop = db.Shops.FirstOrDefault(s => s.Code == code);
-                return shop == null ? new[] { "", "" } : new[] { shop.Name, shop.Address };
+                return shop == null ? new List<string> { "", "" } : new List<string> { shop.Name, shop.Address };
             }
         }
 
