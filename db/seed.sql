@@ -167,10 +167,11 @@ INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
  ('V_MaxCardNumXDay', 'true'), ('MaxCardNumXDay', '3');
 
 -- 3 is inactive.
-INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "Phone", "IsActive", "CreateDate", "CreateProgId", "CreateUserId") VALUES
- (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', '8888-0001', true, '2026-01-10', 'seed', 'seed'),
- (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', '8888-0002', true, '2026-02-10', 'seed', 'seed'),
- (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', '8888-0003', false, '2026-03-10', 'seed', 'seed');
+INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "Phone", "IsActive", "CreateDate", "CreateProgId", "CreateUserId",
+ "IsAccountValidated", "HasInformedConsent", "MustChangePassword", "IdRegistrationType", "IsLanding", "IdClientType") VALUES
+ (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', '8888-0001', true, '2026-01-10', 'seed', 'seed', true, true, false, 1, false, 1),
+ (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', '8888-0002', true, '2026-02-10', 'seed', 'seed', false, false, false, 2, true, 1),
+ (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', '8888-0003', false, '2026-03-10', 'seed', 'seed', true, true, false, 1, false, 1);
 SELECT setval(pg_get_serial_sequence('"Clients"', 'IDClient'), 3);
 
 INSERT INTO "DeliveryMethods" ("IDDeliveryMethod", "Name", "RequiresShop", "IsActive") VALUES
@@ -220,3 +221,28 @@ SELECT setval(pg_get_serial_sequence('"ClientAddresses"', 'IDClientAddress'), 2)
 
 -- Prilevo: colones per mile.
 INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES ('MilesColonValue', '10');
+
+-- Users: passwords (Ana: Clave-Ana1, Luis: Clave-Luis2, Marta inactive: Clave-Ana1), phones (Ana one mobile, Luis two),
+-- client types, contact subjects, card types and the civil registry.
+INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
+ ('AppUserTokenMinutes', '1440'), ('LoginCodeMinutes', '10'), ('AllowSMSLogin', 'true'),
+ ('RecoverPasswordUrl', 'https://tienda.lanlanix.example/cambiar-clave/'), ('RecoverPasswordAppUrl', 'lanlanix://cambiar-clave/'),
+ ('AccountValidationUrl', 'https://tienda.lanlanix.example/validar-cuenta/');
+UPDATE "Clients" SET "PasswordHash" = 'XV6Bct3FaV7jj/+vyyh1gJUmncwWN//bhWdv5/Ofvhw=' WHERE "IDClient" IN (1, 3);
+UPDATE "Clients" SET "PasswordHash" = 'ngWYStx63cgyVcadVidY0vAkSh5VDM1qSk41RDhhU1k=' WHERE "IDClient" = 2;
+
+INSERT INTO "ClientPhones" ("IDClient", "Number", "IsMobile") VALUES
+ (1, '88880001', true), (1, '22220001', false), (2, '88880002', true), (2, '87770002', true);
+INSERT INTO "ClientTypes" ("IDClientType", "Name") VALUES (1, 'Persona'), (2, 'Empresa'), (3, 'Ciudadano de oro');
+INSERT INTO "ClientInteractionSubjects" ("IDClientInteractionSubject", "Description", "Email", "IsVisible") VALUES
+ (1, 'Consulta sobre un pedido', 'pedidos@lanlanix.example', true), (2, 'Queja', 'calidad@lanlanix.example', true),
+ (3, 'Uso interno', 'sistemas@lanlanix.example', false);
+INSERT INTO "CardTypes" ("IDCardType", "Name", "IsActive") VALUES (1, 'Visa', true), (2, 'Mastercard', true), (3, 'American Express', false);
+INSERT INTO "Persons" ("Identification", "Name", "FirstLastName", "SecondLastName", "BirthDate") VALUES
+ ('114560789', 'Eva', 'Vargas', 'Solano', '1990-04-12'), ('109870654', 'Ana', 'Paz', 'Castro', '1985-11-02');
+SELECT setval(pg_get_serial_sequence('"ClientTypes"', 'IDClientType'), 3);
+SELECT setval(pg_get_serial_sequence('"ClientInteractionSubjects"', 'IDClientInteractionSubject'), 3);
+SELECT setval(pg_get_serial_sequence('"CardTypes"', 'IDCardType'), 3);
+INSERT INTO "ClientAddresses" ("IDClientAddress", "IDClient", "Name", "Address", "IDAddressProvince", "IDAddressCanton", "IDAddressDistrict", "Latitude", "Longitude", "IsActive") VALUES
+ (3, 2, 'Casa de playa', 'Frente a la playa', 2, 201, 20101, 10.0163, -84.2116, true);
+SELECT setval(pg_get_serial_sequence('"ClientAddresses"', 'IDClientAddress'), 3);

@@ -96,5 +96,16 @@ namespace Lanlanix.DALCart
         public DbSet<Lanlanix.BLBomba.SatisfactionPurchaseSurvey.SurveyAnswer> SurveyAnswers { get; set; }
         public DbSet<QueuedEmail> EmailQueue { get; set; }
         public DbSet<DeliveryStatus> DeliveryStatuses { get; set; }
+        public DbSet<QueuedSms> SmsQueue { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientPhone> ClientPhones { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.LoginCode> LoginCodes { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientType> ClientTypes { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientInteractionSubject> ClientInteractionSubjects { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.ClientInteraction> ClientInteractions { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.PersonData> Persons { get; set; }
+        public DbSet<Lanlanix.BLCart.Client.DatalakeLoginEcommerce> DatalakeLoginsEcommerce { get; set; }
+        public DbSet<Lanlanix.BLCart.BannerClickLog> BannerClickLogs { get; set; }
+        public DbSet<Lanlanix.BLCart.PromotionalWidget> PromotionalWidgetClicks { get; set; }
+        public DbSet<Lanlanix.BLCart.Cart.Purchase.PaymentMethod.Credomatic.CardType> CardTypes { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using Lanlanix.DALCart;
 using Lanlanix.DALCart.Models;
 using Lanlanix.Shared.Request;
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Configuration;
 using System.Linq;
@@ -138,6 +139,25 @@ namespace Lanlanix.BLCart.Cart.Purchase.PaymentMethod.PowerTranz
 namespace Lanlanix.BLCart.Cart.Purchase.PaymentMethod.Credomatic
 {
     /// <summary>
+    /// Marca de tarjeta aceptada.
+    /// </summary>
+    public class CardType
+    {
+        [Key]
+        public int IDCardType { get; set; }
+        public string Name { get; set; }
+        public bool IsActive { get; set; }
+
+        public static List<CardType> GetAllActiveCardTypes()
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                return db.CardTypes.Where(t => t.IsActive).OrderBy(t => t.Name).ToList();
+            }
+        }
+    }
+
+    /// <summary>
     /// Tarjeta guardada de un cliente: la máscara y la tarjeta cifrada como la envió el cliente.
     /// </summary>
     public class SavedCard
@@ -150,6 +170,17 @@ namespace Lanlanix.BLCart.Cart.Purchase.PaymentMethod.Credomatic
         public string CardText { get; set; }
         public bool IsActive { get; set; }
         public DateTime CreateDate { get; set; }
+
+        // Las tarjetas activas del cliente, sin la tarjeta cifrada
+        public static List<SavedCard> GetAllActiveSavedCardsByIDClient(int idClient)
+        {
+            using (var db = new LanlanixBaseCartEntities())
+            {
+                var cards = db.SavedCards.Where(c => c.IDClient == idClient && c.IsActive).OrderBy(c => c.CreateDate).ToList();
+                cards.ForEach(c => c.CardText = null);
+                return cards;
+            }
+        }
 
         public static bool InactivateSavedCard(Guid? idSavedCard)
         {

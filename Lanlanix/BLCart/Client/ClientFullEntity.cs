@@ -15,19 +15,19 @@ namespace Lanlanix.BLCart.Client
 {
     /// <summary>
     /// Cliente registrado. La contraseña llega en Password y se guarda solo su hash (PasswordHash);
-    /// Coupon es el cupón de bienvenida que se registra con el cliente.
+    /// Coupon es el cupón de bienvenida que se registra con el cliente. Al actualizarlo, sus marcas de estado se conservan.
     /// </summary>
-    public class ClientFullEntity
+    public class ClientFullEntity : ClientBase
     {
-        [Key]
-        public int IDClient { get; set; }
-        public string Name { get; set; }
-        public string LastName { get; set; }
-        public string Email { get; set; }
-        public string Identification { get; set; }
-        public string Phone { get; set; }
         public string PasswordHash { get; set; }
-        public bool IsActive { get; set; }
+        // Correo validado, consentimiento informado, contraseña por cambiar (tras recuperarla), tipo de registro
+        // (1 completo, 2 página de aterrizaje) y tipo de cliente
+        public bool IsAccountValidated { get; set; }
+        public bool HasInformedConsent { get; set; }
+        public bool MustChangePassword { get; set; }
+        public int IdRegistrationType { get; set; } = 1;
+        public bool IsLanding { get; set; }
+        public int IdClientType { get; set; } = 1;
         public DateTime CreateDate { get; set; }
         public string CreateProgId { get; set; }
         public string CreateUserId { get; set; }
@@ -88,12 +88,6 @@ namespace Lanlanix.BLCart.Client
             return errors;
         }
 
-        private static string Hash(string password)
-        {
-            using (var sha = SHA256.Create())
-                return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes("lanlanix:" + password)));
-        }
-
         // Copia lista para guardar: datos limpios, la contraseña como hash (o la anterior si no viene) y los de auditoría
         public ClientFullEntity ClientToSave(string progId, string userId)
         {
@@ -102,12 +96,16 @@ namespace Lanlanix.BLCart.Client
             {
                 IDClient = IDClient, Name = Name?.Trim(), LastName = LastName?.Trim(), Email = Email?.Trim().ToLower(),
                 Identification = Identification?.Trim(), Phone = Phone?.Trim(),
-                PasswordHash = string.IsNullOrEmpty(Password) ? PasswordHash ?? previous?.PasswordHash : Hash(Password),
+                PasswordHash = string.IsNullOrEmpty(Password) ? PasswordHash ?? previous?.PasswordHash : ClientAccount.Hash(Password),
                 IsActive = previous == null || previous.IsActive,
                 CreateDate = previous == null ? DateTime.Now : previous.CreateDate,
                 CreateProgId = previous == null ? progId : previous.CreateProgId,
                 CreateUserId = previous == null ? userId : previous.CreateUserId,
-                UpdateDate = previous == null ? (DateTime?)null : DateTime.Now, UpdateProgId = progId, UpdateUserId = userId
+                UpdateDate = previous == null ? (DateTime?)null : DateTime.Now, UpdateProgId = progId, UpdateUserId = userId,
+                IsAccountValidated = previous != null && previous.IsAccountValidated, HasInformedConsent = previous != null && previous.HasInformedConsent,
+                MustChangePassword = previous != null && previous.MustChangePassword && string.IsNullOrEmpty(Password),
+                IsLanding = previous == null ? IsLanding : previous.IsLanding, IdRegistrationType = previous == null ? IdRegistrationType : previous.IdRegistrationType,
+                IdClientType = previous == null ? IdClientType : previous.IdClientType
             };
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using System.Linq;
 
 namespace Lanlanix.BLCart.Promotion.Coupon
 {
@@ -17,6 +18,25 @@ namespace Lanlanix.BLCart.Promotion.Coupon
         public string Bin { get; set; }
         public DateTime? ValidUntil { get; set; }
         public bool IsActive { get; set; }
+
+        // Agrega el certificado al carrito (para la línea del producto idProduct, si viene) o lo quita: CPNDEL0001 quitado,
+        // CPNVAL0005 no estaba en el carrito; los códigos de agregar son los de ValidateAddGiftCertificateCuponToCart; null si el carrito no existe
+        public static AddOrDeleteCouponResult AddOrDeleteCoupon(Guid idCart, string coupon, bool add, int? idProduct)
+        {
+            var cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(idCart);
+            if (cart == null)
+                return null;
+            if (add)
+            {
+                var line = cart.ProductQueue.FirstOrDefault(l => idProduct.HasValue && l.IdProduct == idProduct.Value);
+                return Lanlanix.BLBomba.CartProcess.CartCheckoutPrilevo.ValidateAddGiftCertificateCuponToCart(idCart, coupon, line?.SellingSku() ?? "",
+                    idProduct ?? 0, line?.SelectedAttributes?.FirstOrDefault()?.IdProductAttribute ?? 0, line?.Quantity ?? 0);
+            }
+            int removed = cart.PurchaseInfo.GiftCertificateCouponList.RemoveAll(c => c.Code == coupon);
+            if (removed > 0)
+                cart.UpdateCartToDB();
+            return new AddOrDeleteCouponResult { IsValid = removed > 0, Code = removed > 0 ? "CPNDEL0001" : "CPNVAL0005", Coupon = coupon };
+        }
     }
 
     /// <summary>

@@ -61,7 +61,12 @@ namespace Lanlanix.BLCart.Setting
 
         public static string GenerateToken(string idClient)
         {
-            return EncryptData(idClient + "|" + DateTime.UtcNow.AddMinutes(Settings.UserTokenMinutes).ToString("o", CultureInfo.InvariantCulture));
+            return GenerateToken(idClient, Settings.UserTokenMinutes);
+        }
+
+        public static string GenerateToken(string idClient, int minutes)
+        {
+            return EncryptData(idClient + "|" + DateTime.UtcNow.AddMinutes(minutes).ToString("o", CultureInfo.InvariantCulture));
         }
 
         // El IDClient del token; un token que no se puede leer vuelve vacío y vencido

@@ -122,4 +122,17 @@ namespace Lanlanix.DALCart.Models
         public int IDDeliveryStatus { get; set; }
         public string Name { get; set; }
     }
+
+    /// <summary>
+    /// SMS en cola para enviar.
+    /// </summary>
+    public class QueuedSms
+    {
+        [Key]
+        public int IDQueuedSms { get; set; }
+        public string To { get; set; }
+        public string Body { get; set; }
+        public bool Sent { get; set; }
+        public DateTime CreateDate { get; set; }
+    }
 }
