@@ -1612,75 +1612,20 @@ namespace WcfLanlanixCart
             }
         }
 
+        // El registro del cliente es el mismo de BombaCart
         public Lanlanix.Shared.Request.ResponseObject SaveClient(Lanlanix.Shared.Request.ResponseObject response)
         {
-            return SaveClientData(response, false, false);
+            return new BombaCart().SaveClient(response);
         }
 
         public Lanlanix.Shared.Request.ResponseObject SaveEncryptedClient(Lanlanix.Shared.Request.ResponseObject response)
         {
-            return SaveClientData(response, true, false);
+            return new BombaCart().SaveEncryptedClient(response);
         }
 
         public Lanlanix.Shared.Request.ResponseObject SaveEncryptedClientCoupon(Lanlanix.Shared.Request.ResponseObject response)
         {
-            return SaveClientData(response, true, true);
-        }
-
-        /// <summary>
-        /// Registra o actualiza el cliente que viene en Parameters (cifrado con Encryption en las variantes Encrypted);
-        /// la variante Coupon registra además su cupón de bienvenida. Si un paso falla después de guardar, se revierte.
-        /// </summary>
-        private Lanlanix.Shared.Request.ResponseObject SaveClientData(Lanlanix.Shared.Request.ResponseObject response, bool pEncrypted, bool pWithCoupon)
-        {
-            Lanlanix.Shared.Request.ResponseObject loReturn = new Lanlanix.Shared.Request.ResponseObject();
-            loReturn.IsValid = false;
-            loReturn.WithErrors = false;
-            bool IsNew = false;
-            ClientFullEntity TempData = null;
-            SaveClientResult lvResult = null;
-            try
-            {
-                string clientJson = response.Parameters == null ? "" : response.Parameters.ToString();
-                if (pEncrypted)
-                {
-                    clientJson = Lanlanix.BLCart.Setting.Encryption.DecryptData(clientJson);
-                }
-                ClientFullEntity client = ResponseObject.Deserialize<ClientFullEntity>(clientJson);
-                List<string> errors = ClientFullEntity.ValidateEntityData(client, pWithCoupon);
-                if (errors.Count > 0)
-                {
-                    loReturn.Messages = errors;
-                    return loReturn;
-                }
-
-                TempData = ClientFullEntity.GetClientFullData(client.IDClient);
-                IsNew = TempData == null;
-                lvResult = client.ClientToSave(response.ProgId, response.UserId).Save(response.ProgId, response.UserId);
-
-                if (pWithCoupon && !ClientFullEntity.AddClientCoupon(lvResult.Client.IDClient, client.Coupon))
-                {
-                    RollbackClient(IsNew, TempData, lvResult, "CLICPN0001", response);
-                    loReturn.Messages = new List<string> { "CLICPN0001" };
-                    return loReturn;
-                }
-
-                lvResult.Client.PasswordHash = null;
-                loReturn.IsValid = true;
-                loReturn.Messages = new List<string> { "OK0001" };
-                loReturn.Parameters = ResponseObject.Serialize(lvResult.Client);
-                return loReturn;
-            }
-            catch (Exception ex)
-            {
-                if (lvResult != null)
-                {
-                    RollbackClient(IsNew, TempData, lvResult, ex.Message, response);
-                }
-                new ErrorHandler().ErrorLog(ex, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
-                loReturn = loReturn.ErrorResponseResult(loReturn);
-                return loReturn;
-            }
+            return new BombaCart().SaveEncryptedClientCoupon(response);
         }
 
         private void RollbackClient(bool IsNew, ClientFullEntity TempData, SaveClientResult lvResult, string pError, Lanlanix.Shared.Request.ResponseObject response)

@@ -1190,53 +1190,16 @@ namespace WcfLanlanixCart
         #region Cupones y descuentos
         public ResponseObject AddOrDeleteCuponToCart(string IDCart, string cupon, string action)
         {
-            var loReturn = new ResponseObject();
-            try
-            {
-                loReturn.IsValid = true;
-                loReturn.WithErrors = false;
-                loReturn.Messages = new List<string> { "OK0001" };
-
-                Guid idCart;
-                if (!Guid.TryParse(IDCart, out idCart))
-                {
-                    loReturn.IsValid = false;
-                    loReturn.WithErrors = true;
-                    loReturn.Messages = new List<string> { "GUIDTYP001" };
-                    return loReturn;
-                }
-
-                string lvAction = (action ?? "").Trim().ToLower();
-                if (lvAction != "add" && lvAction != "delete")
-                {
-                    loReturn.IsValid = false;
-                    loReturn.WithErrors = true;
-                    loReturn.Messages = new List<string> { "ACTTYP0001" };
-                    return loReturn;
-                }
-
-                AddOrDeleteCouponResult result = GiftCertificate.AddOrDeleteCoupon(idCart, cupon, lvAction == "add", null);
-                if (result == null)
-                {
-                    loReturn.IsValid = false;
-                    loReturn.Messages = new List<string> { "CARVAL0001" };
-                    return loReturn;
-                }
-
-                loReturn.IsValid = result.IsValid;
-                loReturn.Messages = new List<string> { result.Code };
-                loReturn.Parameters = ResponseObject.Serialize(result);
-                return loReturn;
-            }
-            catch (Exception ex)
-            {
-                new ErrorHandler().ErrorLog(ex, Int16.Parse(ConfigurationManager.AppSettings["IDSourceApp"]));
-                loReturn = loReturn.ErrorResponseResult(loReturn);
-                return loReturn;
-            }
+            return AddOrDeleteCoupon(IDCart, cupon, action, null);
         }
 
         public ResponseObject AddOrDeleteCuponToCartWithCertificate(string IDCart, string cupon, string action, string IDProduct)
+        {
+            return AddOrDeleteCoupon(IDCart, cupon, action, IDProduct);
+        }
+
+        // Agrega o quita el cupón del carrito; con IDProduct, el certificado de ese producto
+        private ResponseObject AddOrDeleteCoupon(string IDCart, string cupon, string action, string IDProduct)
         {
             var loReturn = new ResponseObject();
             try
@@ -1255,7 +1218,7 @@ namespace WcfLanlanixCart
                 }
 
                 int idProduct = 0;
-                if (!int.TryParse(IDProduct, out idProduct))
+                if (IDProduct != null && !int.TryParse(IDProduct, out idProduct))
                 {
                     loReturn.IsValid = false;
                     loReturn.WithErrors = true;
@@ -1272,7 +1235,7 @@ namespace WcfLanlanixCart
                     return loReturn;
                 }
 
-                AddOrDeleteCouponResult result = GiftCertificate.AddOrDeleteCoupon(idCart, cupon, lvAction == "add", idProduct);
+                AddOrDeleteCouponResult result = GiftCertificate.AddOrDeleteCoupon(idCart, cupon, lvAction == "add", IDProduct == null ? (int?)null : idProduct);
                 if (result == null)
                 {
                     loReturn.IsValid = false;
