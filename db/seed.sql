@@ -92,25 +92,25 @@ SELECT setval(pg_get_serial_sequence('"Colors"', 'IDColor'), 3);
 -- 1 and 2 share a molecule; 9 is inactive. Taxes are the tax rate in percent.
 INSERT INTO "Products" ("IDProduct", "SKU", "Name", "Description", "Link", "IDProductCategory", "IDProductBrand", "IDProductType", "IDColor",
  "Molecule", "Tags", "ImageURL", "BasePrice", "Taxes", "Status", "IsFeatured", "IsFlashSale", "IsImpulse", "IsExchange",
- "ExchangeQuantity", "ExchangePrice", "Views", "Sales") VALUES
+ "ExchangeQuantity", "ExchangePrice", "Views") VALUES
  (1, '1001', 'Acetaminofén 500 mg', 'Caja de 10 tabletas para el dolor y la fiebre', 'acetaminofen-500-mg', 11, 1, 1, NULL,
-  'Acetaminofén', 'dolor,fiebre', 'https://cdn.lanlanix.example/p/1001.jpg', 1200, 2, 'AC', true, false, true, false, 0, 0, 500, 300),
+  'Acetaminofén', 'dolor,fiebre', 'https://cdn.lanlanix.example/p/1001.jpg', 1200, 2, 'AC', true, false, true, false, 0, 0, 500),
  (2, '1002', 'Dolofín forte', 'Caja de 20 tabletas de acetaminofén', 'dolofin-forte', 11, 2, 1, NULL,
-  'Acetaminofén', 'dolor', 'https://cdn.lanlanix.example/p/1002.jpg', 2500, 2, 'AC', false, true, false, false, 0, 0, 800, 150),
+  'Acetaminofén', 'dolor', 'https://cdn.lanlanix.example/p/1002.jpg', 2500, 2, 'AC', false, true, false, false, 0, 0, 800),
  (3, '1003', 'Ibuprofeno 400 mg', 'Caja de 20 tabletas', 'ibuprofeno-400-mg', 11, 1, 1, NULL,
-  'Ibuprofeno', 'dolor,inflamacion', 'https://cdn.lanlanix.example/p/1003.jpg', 1800, 2, 'AC', false, false, true, true, 2, 3000, 300, 400),
+  'Ibuprofeno', 'dolor,inflamacion', 'https://cdn.lanlanix.example/p/1003.jpg', 1800, 2, 'AC', false, false, true, true, 2, 3000, 300),
  (4, '1004', 'Vitamina C 1000 mg', 'Frasco de 30 tabletas efervescentes', 'vitamina-c-1000', 12, 2, 1, NULL,
-  'Ácido ascórbico', 'defensas', 'https://cdn.lanlanix.example/p/1004.jpg', 4200, 13, 'AC', true, true, false, false, 0, 0, 900, 100),
+  'Ácido ascórbico', 'defensas', 'https://cdn.lanlanix.example/p/1004.jpg', 4200, 13, 'AC', true, true, false, false, 0, 0, 900),
  (5, '1005', 'Champú anticaspa', 'Botella de 400 ml', 'champu-anticaspa', 21, 2, 2, NULL,
-  NULL, 'cabello', 'https://cdn.lanlanix.example/p/1005.jpg', 3900, 13, 'AC', true, false, false, false, 0, 0, 200, 250),
+  NULL, 'cabello', 'https://cdn.lanlanix.example/p/1005.jpg', 3900, 13, 'AC', true, false, false, false, 0, 0, 200),
  (6, '1006', 'Cepillo dental suave', 'Cepillo de cerdas suaves', 'cepillo-dental-suave', 22, 4, 2, 1,
-  NULL, 'bucal', 'https://cdn.lanlanix.example/p/1006.jpg', 1500, 13, 'AC', false, false, false, true, 3, 2000, 120, 90),
+  NULL, 'bucal', 'https://cdn.lanlanix.example/p/1006.jpg', 1500, 13, 'AC', false, false, false, true, 3, 2000, 120),
  (7, '1007', 'Pañales etapa 3', 'Paquete de 40 pañales', 'panales-etapa-3', 31, 3, 3, NULL,
-  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1007.jpg', 9500, 13, 'AC', false, false, false, false, 0, 0, 650, 220),
+  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1007.jpg', 9500, 13, 'AC', false, false, false, false, 0, 0, 650),
  (8, '1008', 'Toallitas húmedas', 'Paquete de 80 toallitas', 'toallitas-humedas', 31, 3, 3, NULL,
-  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1008.jpg', 2200, 13, 'AC', false, false, true, false, 0, 0, 100, 500),
+  NULL, 'bebe', 'https://cdn.lanlanix.example/p/1008.jpg', 2200, 13, 'AC', false, false, true, false, 0, 0, 100),
  (9, '1009', 'Jarabe para la tos', 'Frasco de 120 ml', 'jarabe-tos', 11, 1, 1, NULL,
-  'Dextrometorfano', 'tos', NULL, 3100, 2, 'IN', true, true, true, true, 2, 5000, 50, 10);
+  'Dextrometorfano', 'tos', NULL, 3100, 2, 'IN', true, true, true, true, 2, 5000, 50);
 SELECT setval(pg_get_serial_sequence('"Products"', 'IDProduct'), 9);
 
 -- Attribute types: 1 presentation, 2 colour, 3 size (c_SizeAttrId).
@@ -153,8 +153,16 @@ INSERT INTO "CommentsByProduct" ("IDProduct", "IDClient", "ClientName", "Punctua
  (1, 3, 'Marta', 1, 'Comentario retirado', false, '2026-10-06 09:00', 'seed', 'seed'),
  (7, 1, 'Ana', 3, 'La talla M corre pequeña', true, '2026-11-02 15:30', 'seed', 'seed');
 
-INSERT INTO "ClientFavoriteProducts" ("IDClient", "IDProduct", "IsActive", "CreateDate") VALUES
- (1, 1, true, '2026-09-01'), (1, 7, true, '2026-09-02'), (1, 3, false, '2026-09-03'), (2, 4, true, '2026-09-04');
+-- XMLObject is the cart line as SaveProductAsFavorite stores it (a CartProduct in XML).
+INSERT INTO "ClientFavoriteProducts" ("IDClient", "IDProduct", "Sku", "Name", "XMLObject", "IsActive", "CreateDate") VALUES
+ (1, 1, '1001', 'Acetaminofén 500 mg',
+  '<CartProduct><IdProduct>1</IdProduct><Sku>1001</Sku><Name>Acetaminofén 500 mg</Name><Quantity>1</Quantity></CartProduct>', true, '2026-09-01'),
+ (1, 7, '1007', 'Pañales etapa 3',
+  '<CartProduct><IdProduct>7</IdProduct><Sku>1007</Sku><Name>Pañales etapa 3</Name><Quantity>1</Quantity></CartProduct>', true, '2026-09-02'),
+ (1, 3, '1003', 'Ibuprofeno 400 mg',
+  '<CartProduct><IdProduct>3</IdProduct><Sku>1003</Sku><Name>Ibuprofeno 400 mg</Name><Quantity>1</Quantity></CartProduct>', false, '2026-09-03'),
+ (2, 4, '1004', 'Vitamina C 1000 mg',
+  '<CartProduct><IdProduct>4</IdProduct><Sku>1004</Sku><Name>Vitamina C 1000 mg</Name><Quantity>1</Quantity></CartProduct>', true, '2026-09-04');
 
 INSERT INTO "RecentSearches" ("IDClient", "IDProduct", "IDProductCategory", "Argument", "IsToCount", "IsActive", "CreateDate") VALUES
  (1, 0, 0, 'acetaminofen', true, true, '2026-12-01 08:00'), (1, 7, 31, 'panales', true, true, '2026-12-02 08:00'),
@@ -168,10 +176,10 @@ INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
 
 -- 3 is inactive.
 INSERT INTO "Clients" ("IDClient", "Name", "LastName", "Email", "Identification", "Phone", "IsActive", "CreateDate", "CreateProgId", "CreateUserId",
- "IsAccountValidated", "HasInformedConsent", "MustChangePassword", "IdRegistrationType", "IsLanding", "IdClientType") VALUES
- (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', '8888-0001', true, '2026-01-10', 'seed', 'seed', true, true, false, 1, false, 1),
- (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', '8888-0002', true, '2026-02-10', 'seed', 'seed', false, false, false, 2, true, 1),
- (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', '8888-0003', false, '2026-03-10', 'seed', 'seed', true, true, false, 1, false, 1);
+ "IsAccountValidated", "HasInformedConsent", "MustChangePassword", "IdRegistrationType", "IdClientType") VALUES
+ (1, 'Ana', 'Mora', 'ana.mora@example.com', '112340567', '8888-0001', true, '2026-01-10', 'seed', 'seed', true, true, false, 1, 1),
+ (2, 'Luis', 'Rojas', 'luis.rojas@example.com', '204560789', '8888-0002', true, '2026-02-10', 'seed', 'seed', false, false, false, 2, 1),
+ (3, 'Marta', 'Solís', 'marta.solis@example.com', '301230456', '8888-0003', false, '2026-03-10', 'seed', 'seed', true, true, false, 1, 1);
 SELECT setval(pg_get_serial_sequence('"Clients"', 'IDClient'), 3);
 
 INSERT INTO "DeliveryMethods" ("IDDeliveryMethod", "Name", "RequiresShop", "IsActive") VALUES

@@ -2705,8 +2705,6 @@ namespace WcfLanlanixCart
                         {
                             Lanlanix.BLCart.ExternalPurchase.CartDTO.RemoveExternalPurchase(IDPurchase.Value);
                             response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR002", Description = "No se puedo guardar la compra" };
-                        response.Success = false;
-                        return response;
                             response.Success = false;
                             return response;
                         }

@@ -222,7 +222,7 @@ namespace WcfLanlanixCart
             return new BombaCart().SaveClient(response);
         }
 
-        // Registra el cliente como de landing (IsLanding, IdRegistrationType 2)
+        // Registra el cliente como de landing (IdRegistrationType 2)
         public ResponseObject SaveClientLanding(ResponseObject response)
         {
             var loReturn = new ResponseObject();
@@ -233,7 +233,6 @@ namespace WcfLanlanixCart
                 loReturn.Messages = new List<string> { "OK0001" };
 
                 JObject client = JObject.Parse(response.Parameters.ToString());
-                client["IsLanding"] = true;
                 client["IdRegistrationType"] = 2;
                 response.Parameters = client.ToString(Newtonsoft.Json.Formatting.None);
 
@@ -712,7 +711,7 @@ namespace WcfLanlanixCart
                 loReturn.Messages = new List<string> { "OK0001" };
 
                 var client = ClientAccount.GetClientFullDataByArgument(argument);
-                if (client == null || !client.IsLanding)
+                if (client == null || client.IdRegistrationType != 2)
                 {
                     loReturn.IsValid = false;
                     loReturn.Messages = new List<string> { "INF0001" };

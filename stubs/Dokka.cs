@@ -72,7 +72,7 @@ namespace Stubs
             else Program.ReplyJson(ctx, 404, JsonConvert.SerializeObject(new { Ok = false, Message = "Operación desconocida" }));
         }
 
-        // GET /dokka/combos?sku=X&shop=Y&cart=GUID[&pack=N]
+        // GET /dokka/combos?sku=X&shop=Y&cart=GUID
         static void Combos(HttpListenerContext ctx)
         {
             var q = ctx.Request.QueryString;
@@ -84,8 +84,6 @@ namespace Stubs
                 }
             List<Pack> packs;
             if (!Packs.TryGetValue(q["sku"] ?? "", out packs)) packs = new List<Pack>();
-            string pack = q["pack"];
-            if (!string.IsNullOrEmpty(pack)) packs = packs.Where(p => p.IdPack == pack).ToList();
             string json = packs.Count > 0
                 ? JsonConvert.SerializeObject(new { Ok = true, Value = packs })
                 : JsonConvert.SerializeObject(new { Ok = false, Message = "Sin combos para el SKU", Value = packs });

@@ -175,8 +175,10 @@ namespace Lanlanix.Tests
             var no = Call("CartCheckout", new { IdCart = declined, PaymentExtraInfo = Card(Declined) });
             Assert.Equal("CHKERR0001", Code(no));
             var cart = ReadyCart();
+            decimal total = (decimal)Summary(cart)["PurchaseInfo"]["Total"];
             var paid = Call("CartCheckout", new { IdCart = cart, PaymentExtraInfo = Card(Approved) });
             Assert.True((bool)paid["IsValid"]);
+            Assert.Equal(total, (decimal)Payload(paid)["PurchaseInfo"]["Total"]);
             Assert.Equal(2, (int)Payload(paid)["CartStatus"]);
             AssertCode("CARVAL0001", Call("GetCartSummary", new { IdCart = cart }));
         }
@@ -265,6 +267,7 @@ namespace Lanlanix.Tests
             int id = (int)favorite["IDClientFavoriteProduct"];
             Assert.Equal("Cepillo dental suave Rosado", (string)Payload(Get(C + "GetClientFavoriteProduct/" + id))["Name"]);
             Assert.Equal("FAVVAL0001", Code(Get(C + "GetClientFavoriteProduct/99999")));
+            Assert.Equal("1001", (string)Payload(Call("LoadFavoriteProductToCart", new { IdCart = Guid.NewGuid(), IdClient = 1, IdFavoriteProduct = 1 }))["ProductQueue"][0]["Sku"]);
             var cart = Guid.NewGuid();
             var loaded = Call("LoadFavoriteProductToCart", new { IdCart = cart, IdClient = client, IdFavoriteProduct = id });
             Assert.Equal(2, (int)Payload(loaded)["ProductQueue"][0]["Quantity"]);

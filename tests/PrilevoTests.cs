@@ -98,6 +98,8 @@ namespace Lanlanix.Tests
             Assert.Equal(new[] { "HE01", "SJ01" }, json[0]["InventoryDetailList"].Select(d => (string)d["ShopCode"]));
             var all = Payload(Prilevo("GetProductsInventoryWithoutInventory/", new { Skus = "1004", Quantities = "100", IDCart = cart }));
             Assert.Equal(3, all[0]["InventoryDetailList"].Count());
+            var alajuela = Payload(Prilevo("GetProductsInventoryWithoutInventory/", new { Skus = "1004", Quantities = "100", IDCart = cart, IDShop = 3 }));
+            Assert.Equal(new[] { "AL01" }, alajuela[0]["InventoryDetailList"].Select(d => (string)d["ShopCode"]));
             Assert.True((bool)Payload(Prilevo("AddDeletedProductCartWithoutInventory/", new { IDCart = cart, Sku = "1004", Quantity = 100 })));
             Assert.Equal(new[] { 8, 2, 50 }, Payload(Get(P + "GetProductInventory/1004")).Select(s => (int)s["UnitsQuantity"]));
             AssertCode("INF0003", Get(P + "GetProductInventoryBySkuAndShop/1001/XX99"));

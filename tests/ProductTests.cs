@@ -3,6 +3,8 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using Xunit;
+using static Lanlanix.Tests.BombaCartTests;
+using static Lanlanix.Tests.CartTests;
 using static Lanlanix.Tests.Host;
 
 namespace Lanlanix.Tests
@@ -68,7 +70,7 @@ namespace Lanlanix.Tests
         public void FullProductBySkuAddsTheDetailCombosWhenACartIsSent()
         {
             var withCart = Payload(Get(P + "GetFullProductBySKU/0/0/0/1001", "CartId", Cart));
-            Assert.Equal(new[] { "1" }, withCart["Combos"].Select(c => (string)c["IdPack"]));
+            Assert.Equal(new[] { "1", "2", "3" }, withCart["Combos"].Select(c => (string)c["IdPack"]));
             Assert.Equal(JTokenType.Null, Payload(Get(P + "GetFullProductBySKU/0/0/0/1001"))["Combos"].Type);
             Assert.Equal("1001", (string)Payload(Get(P + "GetFullProductBySKU/0/0/0/100101"))["SKU"]);
             AssertCode("INF0001", Get(P + "GetFullProductBySKU/0/0/0/nope"));
@@ -172,7 +174,8 @@ namespace Lanlanix.Tests
             Assert.Equal("Pañales y toallitas", (string)Payload(Get(P + "GetCategoryInfo/31"))["Name"]);
             var landing = Payload(Get(P + "GetCategoriesLandingByIDProductCategoryParent/0"));
             Assert.Equal(new[] { "Medicamentos", "Cuidado personal" }, landing.Select(c => (string)c["Name"]));
-            Assert.Equal("1003", (string)landing[0]["Products"][0]["SKU"]);
+            var sales = landing[0]["Products"].Select(p => (int)p["Sales"]).ToList();
+            Assert.Equal(sales.OrderByDescending(s => s), sales);
             AssertCode("INF0001", Get(P + "GetCategoriesLandingByIDProductCategoryParent/3"));
         }
 
@@ -270,7 +273,7 @@ namespace Lanlanix.Tests
             Assert.Equal(3, (int)Payload(featured)["TotalRows"]);
             AssertCode("INF0001", Get(P + "GetFeaturedProductsJSON/3/2"));
             Assert.Equal(new[] { "1002", "1004" }, Skus(Get(P + "GetFlashSaleProductsJSON")));
-            Assert.Equal(new[] { "1001", "1003", "1008" }, Skus(Get(P + "GetImpulseProductsJSON/" + Cart)));
+            Assert.Equal(new[] { "1001", "1003" }, Skus(Get(P + "GetImpulseProductsJSON/" + NewCart(0, "1008", 1))));
             AssertCode("PROLIST0003", Get(P + "GetImpulseProductsJSON/x"));
             Assert.Equal(new[] { "1002" }, Skus(Get(P + "GetMoleculeJSON/1001")));
             AssertCode("INF0001", Get(P + "GetMoleculeJSON/1005"));
@@ -278,7 +281,14 @@ namespace Lanlanix.Tests
             AssertCode("PROLIST0004", Get(P + "GetProductsByCategoryJSON/x/1/10"));
             Assert.Equal(new[] { "1006", "1003" }, PageSkus(Get(P + "GetAllExchangeJSON/1/10")));
             Assert.Equal("1004", Skus(PostJson(P + "GetTopProductsJSON", "{\"ReportType\":1}"))[0]);
-            Assert.Equal(new[] { "1008", "1007" }, Skus(PostJson(P + "GetTopProductsJSON", "{\"ReportType\":2,\"Tags\":[\"bebe\"]}")));
+            // Sales are the units of processed purchases: buying 1002 through Cart.svc moves it up
+            string bySales = "{\"ReportType\":2,\"Tags\":[\"dolor\"]}";
+            int before = Array.IndexOf(Skus(PostJson(P + "GetTopProductsJSON", bySales)), "1002");
+            var bought = NewCart(1, "1002", 12);
+            Call("Cart.svc/", "AddAddressToCart", new { IdCart = bought, Address = new { IdDeliveryMethod = 2, IdShop = 1 } });
+            Call("Cart.svc/", "AddPaymentMethodToCart", new { IdCart = bought, PaymentMethod = new { IDPaymentMethod = 1 } });
+            Assert.True((bool)Call("Cart.svc/", "CartCheckout", new { IdCart = bought, PaymentExtraInfo = Card(Approved) })["IsValid"]);
+            Assert.True(Array.IndexOf(Skus(PostJson(P + "GetTopProductsJSON", bySales)), "1002") < before);
         }
 
         [Fact]

@@ -75,8 +75,6 @@ namespace Lanlanix.Tests
             Assert.False((bool)Payload(Get(U + "VerifyInformedConsent/" + email)));
             Assert.True((bool)Payload(Get(U + "UpdateInformedConsent/" + id)));
             Assert.True((bool)Payload(Get(U + "VerifyInformedConsent/" + email)));
-            Assert.True((bool)Payload(User("UpdateRegistrationType", new { IdClient = id, IdRegistrationType = 3 })));
-            AssertCode("INF0001", Get(U + "GetClientLandingByArgument/" + email));
         }
 
         [Fact]
@@ -84,7 +82,10 @@ namespace Lanlanix.Tests
         {
             string email = "l" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
             Assert.Equal("OK0001", Code(User("SaveClientLanding/", new { Parameters = "{\"Name\":\"Leo\",\"LastName\":\"Cruz\",\"Email\":\"" + email + "\",\"Identification\":\"112223334\",\"Password\":\"x1\"}" })));
-            Assert.Equal(2, (int)Payload(Get(U + "GetClientLandingByArgument/" + email))["IdRegistrationType"]);
+            var landing = Payload(Get(U + "GetClientLandingByArgument/" + email));
+            Assert.Equal(2, (int)landing["IdRegistrationType"]);
+            Assert.True((bool)Payload(User("UpdateRegistrationType", new { IdClient = (int)landing["IDClient"], IdRegistrationType = 1 })));
+            AssertCode("INF0001", Get(U + "GetClientLandingByArgument/" + email));
             AssertCode("INF0001", Get(U + "GetClientLandingByArgument/" + Ana));
         }
 
@@ -147,6 +148,7 @@ namespace Lanlanix.Tests
             AssertCode("INF0001", User("DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":1}" }));
             Assert.True((bool)Payload(User("DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":2}" })));
             Assert.Equal("AL01", (string)Payload(User("GetNearestShopAndDeliveryArea", new { Location = new { Latitude = 10.01m, Longitude = -84.21m } }))["Shop"]["Code"]);
+            Assert.Equal("SJ01", (string)Payload(User("GetNearestShopAndDeliveryArea", new { Location = new { Latitude = 9.998m, Longitude = -84.117m } }))["Shop"]["Code"]);
             var escazu = Payload(User("GetNearestShopAndDeliveryAreaAPIS", new { Location = new { Latitude = 9.9187m, Longitude = -84.1390m } }));
             Assert.Equal("ES01", (string)escazu["Shop"]["Code"]);
             Assert.Equal(0m, (decimal)escazu["DistanceKm"]);

@@ -208,14 +208,16 @@ namespace Lanlanix.BLBomba.Inventory
             }
         }
 
-        // Las líneas con nombre y precio y, sin revisar la cantidad, las tiendas del inventario temporal del carrito que tienen el SKU
+        // Las líneas con nombre y precio y, sin revisar la cantidad, las tiendas del inventario temporal del carrito que tienen el SKU;
+        // la tienda IDShop si viene
         public static List<InventoryResponse> GetProductsInventoryWithoutInventory(int idShop, int idAddress, int idDeliveryMethod, string skus, string quantities, string idCart)
         {
             var quantityList = Split(quantities);
             using (var db = new LanlanixBaseCartEntities())
             {
                 var rows = db.TempInventories.Where(t => t.IDCart == idCart).ToList();
-                return Split(skus).Select((sku, i) => Line(sku, i < quantityList.Count ? int.Parse(quantityList[i]) : 1, rows.Where(r => r.Sku == sku)
+                string shopCode = db.Shops.Where(s => s.IDShop == idShop).Select(s => s.Code).FirstOrDefault();
+                return Split(skus).Select((sku, i) => Line(sku, i < quantityList.Count ? int.Parse(quantityList[i]) : 1, rows.Where(r => r.Sku == sku && (idShop == 0 || r.CodigoFarmacia == shopCode))
                     .Select(r => new InventoryDetail { ProductSKU = sku, ShopCode = r.CodigoFarmacia, ShopName = r.Farmacia, Quantity = r.Cantidad }).ToList())).ToList();
             }
         }

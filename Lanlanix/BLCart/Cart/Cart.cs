@@ -567,10 +567,10 @@ namespace Lanlanix.BLCart.Cart
             }
         }
 
-        // Crea la compra con las líneas del carrito (y la tarjeta, si se paga con una)
+        // Crea la compra con las líneas del carrito a los precios de su tienda, los del resumen (y la tarjeta, si se paga con una)
         internal long SavePurchase(byte status, string gateway, CreditCard card)
         {
-            Totals();
+            Recalculate();
             using (var db = new LanlanixBaseCartEntities())
             {
                 var purchase = new CatalogPurchase

@@ -26,7 +26,6 @@ namespace Lanlanix.BLCart.Client
         public bool HasInformedConsent { get; set; }
         public bool MustChangePassword { get; set; }
         public int IdRegistrationType { get; set; } = 1;
-        public bool IsLanding { get; set; }
         public int IdClientType { get; set; } = 1;
         public DateTime CreateDate { get; set; }
         public string CreateProgId { get; set; }
@@ -104,7 +103,7 @@ namespace Lanlanix.BLCart.Client
                 UpdateDate = previous == null ? (DateTime?)null : DateTime.Now, UpdateProgId = progId, UpdateUserId = userId,
                 IsAccountValidated = previous != null && previous.IsAccountValidated, HasInformedConsent = previous != null && previous.HasInformedConsent,
                 MustChangePassword = previous != null && previous.MustChangePassword && string.IsNullOrEmpty(Password),
-                IsLanding = previous == null ? IsLanding : previous.IsLanding, IdRegistrationType = previous == null ? IdRegistrationType : previous.IdRegistrationType,
+                IdRegistrationType = previous == null ? IdRegistrationType : previous.IdRegistrationType,
                 IdClientType = previous == null ? IdClientType : previous.IdClientType
             };
         }

@@ -40,6 +40,8 @@ namespace Lanlanix.BLCart.Product
         public int ExchangeQuantity { get; set; }
         public decimal ExchangePrice { get; set; }
         public int Views { get; set; }
+        // Unidades vendidas: las de las líneas de las compras procesadas
+        [NotMapped]
         public int Sales { get; set; }
         // Presentación para el inventario (Lanlanix.Shared.Constants.SkuType); vacía es caja
         public int? SkuType { get; set; }
@@ -57,18 +59,21 @@ namespace Lanlanix.BLCart.Product
 
         public const string ActiveStatus = "AC";
 
-        // Productos activos de la consulta, con el precio y existencias de la tienda (0 = precio base) y sus variantes activas
+        // Productos activos de la consulta, con el precio y existencias de la tienda (0 = precio base), sus ventas y sus variantes activas
         internal static List<Product> Load(LanlanixBaseCartEntities db, IQueryable<Product> products, int idShop)
         {
             var list = products.Where(p => p.Status == ActiveStatus).OrderBy(p => p.Name).ToList();
             var ids = list.Select(p => p.IDProduct).ToList();
             var shops = db.ProductShops.Where(s => s.IDShop == idShop && ids.Contains(s.IDProduct)).ToList();
             var attributes = db.ProductAttributes.Where(a => a.IsActive && ids.Contains(a.IDProduct)).OrderBy(a => a.IDProductAttribute).ToList();
+            var sold = db.PurchaseDetails.Where(d => ids.Contains(d.IdProduct) && db.Purchases.Any(p => p.IDPurchase == d.IDPurchase && p.Status == Lanlanix.BLCart.Purchase.Purchase.Processed))
+                .GroupBy(d => d.IdProduct).Select(g => new { IDProduct = g.Key, Units = g.Sum(d => d.Quantity) }).ToList();
             foreach (var product in list)
             {
                 var shop = shops.FirstOrDefault(s => s.IDProduct == product.IDProduct);
                 product.Price = shop != null ? shop.Price : product.BasePrice ?? 0;
                 product.Stock = shop != null ? shop.Stock : 0;
+                product.Sales = sold.Where(s => s.IDProduct == product.IDProduct).Sum(s => s.Units);
                 product.ProductAttributes = attributes.Where(a => a.IDProduct == product.IDProduct).ToList();
                 foreach (var attribute in product.ProductAttributes)
                     attribute.Price = attribute.Price ?? product.Price;
@@ -250,12 +255,14 @@ namespace Lanlanix.BLCart.Product
             }
         }
 
-        // Productos de impulso para ofrecer en el carrito
+        // Productos de impulso para ofrecer en el carrito, sin los que el carrito ya tiene
         public List<Product> GetImpulseProducts(Guid idCart)
         {
+            var cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(idCart);
+            var inCart = cart == null ? new List<int>() : cart.ProductQueue.Select(l => l.IdProduct).ToList();
             using (var db = new LanlanixBaseCartEntities())
             {
-                return Load(db, db.Products.Where(p => p.IsImpulse), 0);
+                return Load(db, db.Products.Where(p => p.IsImpulse && !inCart.Contains(p.IDProduct)), 0);
             }
         }
 

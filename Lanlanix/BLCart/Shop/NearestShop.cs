@@ -33,11 +33,11 @@ namespace Lanlanix.BLCart.Shop
             return new NearestShopAndDeliveryAreaResult { Shop = shop, DistanceKm = distance, DeliveryAreas = new DeliveryArea().GetDeliveryAreaByIDShop(shop.IDShop) };
         }
 
-        // La más cercana en línea recta; con pIsAPIS, por la distancia de manejo de la matriz de distancias entre las tres más cercanas
-        // (si está habilitada). null si no hay tiendas
+        // Entre las que tienen un área de entrega activa, la más cercana en línea recta; con pIsAPIS, por la distancia de manejo
+        // de la matriz de distancias entre las tres más cercanas (si está habilitada). null si no hay tiendas
         public static NearestShopAndDeliveryAreaResult GetNearestShopAndDeliveryArea(MapPoint point, bool pIsAPIS)
         {
-            var shops = ShopView.ShopView.GetShopsByLocation(0, 0, 0)
+            var shops = ShopView.ShopView.GetShopsByLocation(0, 0, 0).Where(s => new DeliveryArea().GetDeliveryAreaByIDShop(s.IDShop).Count > 0)
                 .Select(s => new { Shop = s, Km = Distance(point.Latitude, point.Longitude, s.Latitude, s.Longitude) }).OrderBy(s => s.Km).ToList();
             if (shops.Count == 0)
                 return null;

@@ -24,11 +24,12 @@ namespace Lanlanix.BLCart.Product.Combos
         public DateTime? EndDate { get; set; }
         public Product Product { get; set; }
 
-        // Respuesta de Dokka para el SKU en la tienda y el carrito: { "Ok": true, "Value": [combos] }; idPack filtra un paquete
+        // Respuesta de Dokka para el SKU en la tienda y el carrito: { "Ok": true, "Value": [combos] }, todos los paquetes del SKU;
+        // idPack no filtra (quien llama escoge su paquete de la lista)
         public static string GetCombosFromDokka(string sku, string shopCode, Guid idCart, int? idPack = null)
         {
             string url = ConfigurationManager.AppSettings["DokkaUrl"] + "combos?sku=" + Uri.EscapeDataString(sku ?? "")
-                + "&shop=" + Uri.EscapeDataString(shopCode ?? "") + "&cart=" + idCart + (idPack.HasValue ? "&pack=" + idPack.Value : "");
+                + "&shop=" + Uri.EscapeDataString(shopCode ?? "") + "&cart=" + idCart;
             using (var client = new WebClient())
             {
                 client.Encoding = System.Text.Encoding.UTF8;
