@@ -69,7 +69,7 @@ INSERT INTO "ImageFiles" ("IDImageType", "IDImageGroup", "Name", "URL", "SortOrd
 -- Products. Settings of the product detail and of the user token.
 INSERT INTO "GeneralSettings" ("ConfigKey", "ConfigValue") VALUES
  ('AllowDokkaCombos', 'true'), ('AllowDetailCombos', 'true'), ('DefaultCombosShop', 'SJ01'),
- ('SecurityTokenSource', 'APP'), ('UserSorceRequired', 'false'), ('UserTokenRequired', 'false'), ('UserTokenMinutes', '60');
+ ('SecurityTokenSource', 'APP'), ('UserSorceRequired', 'false'), ('UserTokenRequired', 'true'), ('UserTokenMinutes', '60');
 
 INSERT INTO "ProductCategories" ("IDProductCategory", "IDProductCategoryParent", "Name", "ImageURL", "SortOrder", "IsLanding", "IsActive") VALUES
  (1, 0, 'Medicamentos', 'https://cdn.lanlanix.example/cat/medicamentos.jpg', 1, true, true),

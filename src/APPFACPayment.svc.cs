@@ -13,7 +13,7 @@ namespace WcfLanlanixCart
 {
     public class APPFACPayment : IAPPFACPayment
     {
-        public void GetAPPFACResponse(string pOrderId, string pUser, string pPassword)
+        public void GetAPPFACResponse(string pOrderId)
         {
             ResponseObject response = new ResponseObject();
             Credomatic.CredomaticResponseAPP CredomaticResponse = new CredomaticResponseAPP(); 
@@ -25,6 +25,9 @@ namespace WcfLanlanixCart
             {
                 string pFACResponseUser = ConfigurationManager.AppSettings["FACResponseUser"];
                 string pFACResponsePassword = ConfigurationManager.AppSettings["FACResponsePassword"];
+                var headers = System.ServiceModel.Web.WebOperationContext.Current.IncomingRequest.Headers;
+                string pUser = headers["pUser"];
+                string pPassword = headers["pPassword"];
 
                 if(pUser != pFACResponseUser || pPassword != pFACResponsePassword)
                 {
@@ -100,6 +103,20 @@ namespace WcfLanlanixCart
             {
                 string pFACResponseUser = ConfigurationManager.AppSettings["FACResponseUser"];
                 string pFACResponsePassword = ConfigurationManager.AppSettings["FACResponsePassword"];
+                var headers = System.ServiceModel.Web.WebOperationContext.Current.IncomingRequest.Headers;
+
+                if (headers["pUser"] != pFACResponseUser || headers["pPassword"] != pFACResponsePassword)
+                {
+                    response.Messages = new List<string>() { "VALAPP001" };
+
+                    Denied denied = new Denied();
+                    denied.AUTH = "No Autorizado";
+
+                    HttpContext.Current.Response.ContentType = "application/json; charset=utf-8";
+
+                    HttpContext.Current.Response.Write(JsonConvert.SerializeObject(denied));
+                    return;
+                }
 
                 response.Messages = new List<string>();
                 CredomaticResponse = Lanlanix.BLCart.Cart.Cart.GetAPPFACResponse(pOrderId);

@@ -123,7 +123,7 @@ namespace WcfLanlanixCart
         }
         #endregion Methods created only for serialization
 
-        public Credomatic.CredomaticResponseAPP GetAPPFACResponse(string pOrderId, string pUser, string pPassword)
+        public Credomatic.CredomaticResponseAPP GetAPPFACResponse(string pOrderId)
         {
             ResponseObject response = new ResponseObject();
             Credomatic.CredomaticResponseAPP appFACResponse = new Credomatic.CredomaticResponseAPP();
@@ -134,7 +134,8 @@ namespace WcfLanlanixCart
             {
                 string lvFACUser = ConfigurationManager.AppSettings["FACResponseUser"];
                 string lvFACPassword = ConfigurationManager.AppSettings["FACResponsePassword"];
-                if (pUser != lvFACUser || pPassword != lvFACPassword)
+                var incommingHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                if (incommingHeaders["pUser"] != lvFACUser || incommingHeaders["pPassword"] != lvFACPassword)
                 {
                     response.Messages = new List<string>() { "VALAPP001" };
                     return new Credomatic.CredomaticResponseAPP();
@@ -2718,6 +2719,8 @@ namespace WcfLanlanixCart
                     else
                     {
                         response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR002", Description = "No se puedo guardar la compra" };
+                        response.Success = false;
+                        return response;
                     }
 
                     if (result.Message != null)

@@ -622,7 +622,7 @@ namespace WcfLanlanixCart
                 ravi["Escenario"] = "1";
                 Exchanges.Rows.Add(ravi);
 
-                this.GetExchangesII(Exchanges);
+                result = this.GetExchangesII(Exchanges).IsValid ? 1 : 0;
                 List<Lanlanix.BLPrilevo.Model.Exchange> p = new List<Lanlanix.BLPrilevo.Model.Exchange>();
                 this.DataTableToJsonObj(Exchanges);
                 ResponseObject.Serialize(Exchanges);
@@ -654,11 +654,11 @@ namespace WcfLanlanixCart
                     {
                         if (j < ds.Tables[0].Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + "\"" + ds.Tables[0].Rows[i][j].ToString() + "\",");
+                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + JsonConvert.ToString(ds.Tables[0].Rows[i][j].ToString()) + ",");
                         }
                         else if (j == ds.Tables[0].Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + "\"" + ds.Tables[0].Rows[i][j].ToString() + "\"");
+                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + JsonConvert.ToString(ds.Tables[0].Rows[i][j].ToString()));
                         }
                     }
                     if (i == ds.Tables[0].Rows.Count - 1)
@@ -765,9 +765,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     objInqResponse = wsClient.ConsultarDisponibilidadSku(requestInvent);
+                    wsClient.Close();
                 }
                 catch (Exception inven)
                 {
+                    wsClient.Abort();
                     objInqResponse.Ok = false;
                     Exception bus = new Exception("error al llamar servicio INVENT BUS: " + requestInvent, inven);
                     new ErrorHandler().ErrorLog(bus, short.Parse(ConfigurationManager.AppSettings["IDSourceApp"]));
@@ -821,6 +823,7 @@ namespace WcfLanlanixCart
                                 if (lstShopPoints != null && lstShopPoints.Count > 0)
                                 {
 
+                                    lstShopPoints = lstShopPoints.Where(a => a.URL != null && a.URL != "").ToList();
                                     foreach (InventoryShopsResponse orShop in lstShopPoints.Where(a => a.URL != null && a.URL != ""))
                                     {
                                         ServicePointManager.Expect100Continue = true;
@@ -839,7 +842,7 @@ namespace WcfLanlanixCart
                                             objResponse = ResponseObject.Deserialize<GoogleApiResponse>(responseText);
                                         }
 
-                                        lstDuration.AddRange(objResponse.rows[0].elements);
+                                        lstDuration.Add(objResponse.rows[0].elements[0]);
 
                                     }
 
@@ -990,6 +993,7 @@ namespace WcfLanlanixCart
                                 if (lstShopPoints != null && lstShopPoints.Count > 0)
                                 {
 
+                                    lstShopPoints = lstShopPoints.Where(a => a.URL != null && a.URL != "").ToList();
                                     foreach (InventoryShopsResponse orShop in lstShopPoints.Where(a => a.URL != null && a.URL != ""))
                                     {
                                         ServicePointManager.Expect100Continue = true;
@@ -1008,7 +1012,7 @@ namespace WcfLanlanixCart
                                             objResponse = ResponseObject.Deserialize<GoogleApiResponse>(responseText);
                                         }
 
-                                        lstDuration.AddRange(objResponse.rows[0].elements);
+                                        lstDuration.Add(objResponse.rows[0].elements[0]);
 
                                     }
 
@@ -1212,6 +1216,7 @@ namespace WcfLanlanixCart
                                 int intSHop = 0;
                                 if (lstShopPoints != null && lstShopPoints.Count > 0)
                                 {
+                                    lstShopPoints = lstShopPoints.Where(a => a.URL != null && a.URL != "").ToList();
                                     foreach (InventoryShopsResponse orShop in lstShopPoints.Where(a => a.URL != null && a.URL != ""))
                                     {
                                         ServicePointManager.Expect100Continue = true;
@@ -1229,7 +1234,7 @@ namespace WcfLanlanixCart
                                             objResponse = ResponseObject.Deserialize<GoogleApiResponse>(responseText);
                                         }
 
-                                        lstDuration.AddRange(objResponse.rows[0].elements);
+                                        lstDuration.Add(objResponse.rows[0].elements[0]);
 
                                     }
 
@@ -1496,9 +1501,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     objInqResponse = wsClient.ConsultarDisponibilidadSku(requestInvent);
+                    wsClient.Close();
                 }
                 catch (Exception inven)
                 {
+                    wsClient.Abort();
                     objInqResponse.Ok = false;
                     Exception bus = new Exception("error al llamar servicio INVENT BUS para Ucontact: " + requestInvent, inven);
                     new ErrorHandler().ErrorLog(bus, short.Parse(ConfigurationManager.AppSettings["IDSourceApp"]));
@@ -1654,9 +1661,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     objInqResponse = wsClient.ConsultarDisponibilidadSku(requestInvent);
+                    wsClient.Close();
                 }
                 catch (Exception inven)
                 {
+                    wsClient.Abort();
                     objInqResponse.Ok = false;
                     Exception bus = new Exception("error al llamar servicio INVENT BUS para Ucontact: " + requestInvent, inven);
                     new ErrorHandler().ErrorLog(bus, short.Parse(ConfigurationManager.AppSettings["IDSourceApp"]));

@@ -8,8 +8,8 @@ namespace WcfLanlanixCart {
     public interface IAPPFACPayment {
         
         [OperationContractAttribute()]
-        [WebGetAttribute(UriTemplate="GetAPPFACResponse/{pOrderId}/{pUser}/{pPassword}")]
-        void GetAPPFACResponse(string pOrderId, string pUser, string pPassword);
+        [WebGetAttribute(UriTemplate="GetAPPFACResponse/{pOrderId}")]
+        void GetAPPFACResponse(string pOrderId);
         
         [OperationContractAttribute()]
         [WebGetAttribute(UriTemplate="GetAPPFACResponseSwagger/{pOrderId}")]

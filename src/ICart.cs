@@ -552,12 +552,11 @@ namespace WcfLanlanixCart
         /// Method to get the response of FAC purchase
         /// </summary>
         /// <param name="pOrderId">pOrderId</param>
-        /// <param name="pUser">pUser</param>
-        /// <param name="pPassword">pPassword</param>
+        /// <remarks>The user and password come in the pUser and pPassword headers.</remarks>
         [OperationContract]
-        [WebGet(UriTemplate = "GetAPPFACResponse/{pOrderId}/{pUser}/{pPassword}",
+        [WebGet(UriTemplate = "GetAPPFACResponse/{pOrderId}",
             ResponseFormat = WebMessageFormat.Json, RequestFormat = WebMessageFormat.Json)]
-        CredomaticResponseAPP GetAPPFACResponse(string pOrderId, string pUser, string pPassword);
+        CredomaticResponseAPP GetAPPFACResponse(string pOrderId);
 
         /// <summary>
         /// Saves a purchase made from an external service

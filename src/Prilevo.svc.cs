@@ -625,6 +625,7 @@ namespace WcfLanlanixCart
                 request.Rows.Add(ERow2);
 
                 var req = GetExchangesII(request);
+                resUpdate = req.IsValid ? 1 : 0;
 
                 List<Lanlanix.BLPrilevo.Model.Exchange> exchanges = new List<Lanlanix.BLPrilevo.Model.Exchange>();
                 var jt = DataTableToJsonObj(request);
@@ -658,11 +659,11 @@ namespace WcfLanlanixCart
                     {
                         if (j < ds.Tables[0].Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + "\"" + ds.Tables[0].Rows[i][j].ToString() + "\",");
+                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + JsonConvert.ToString(ds.Tables[0].Rows[i][j].ToString()) + ",");
                         }
                         else if (j == ds.Tables[0].Columns.Count - 1)
                         {
-                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + "\"" + ds.Tables[0].Rows[i][j].ToString() + "\"");
+                            JsonString.Append("\"" + ds.Tables[0].Columns[j].ColumnName.ToString() + "\":" + JsonConvert.ToString(ds.Tables[0].Rows[i][j].ToString()));
                         }
                     }
 
@@ -819,7 +820,7 @@ namespace WcfLanlanixCart
                                         using (WebResponse wr = ((HttpWebRequest)WebRequest.Create(shopAlias.URL)).GetResponse())
                                         using (System.IO.StreamReader reader = new System.IO.StreamReader(wr.GetResponseStream()))
                                             google = ResponseObject.Deserialize<Lanlanix.BLPrilevo.Inventory.GoogleApiResponse>(reader.ReadToEnd());
-                                        listElements.AddRange(google.rows[0].elements);
+                                        listElements.Add(google.rows[0].elements[0]);
                                     }
 
                                     using (Lanlanix.BLPrilevo.Model.PELNEVOCartEntities Core = new Lanlanix.BLPrilevo.Model.PELNEVOCartEntities())
@@ -1029,7 +1030,7 @@ namespace WcfLanlanixCart
                                         using (WebResponse wr = ((HttpWebRequest)WebRequest.Create(shopAlias.URL)).GetResponse())
                                         using (System.IO.StreamReader reader = new System.IO.StreamReader(wr.GetResponseStream()))
                                             google = ResponseObject.Deserialize<Lanlanix.BLPrilevo.Inventory.GoogleApiResponse>(reader.ReadToEnd());
-                                        listElements.AddRange(google.rows[0].elements);
+                                        listElements.Add(google.rows[0].elements[0]);
                                     }
 
                                     using (Lanlanix.BLPrilevo.Model.PELNEVOCartEntities Core = new Lanlanix.BLPrilevo.Model.PELNEVOCartEntities())
@@ -1191,9 +1192,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     response = cliet.ConsultarDisponibilidadSku(cri);
+                    cliet.Close();
                 }
                 catch (Exception e)
                 {
+                    cliet.Abort();
                     response.Ok = false;
                     Exception ee = new Exception("error al llamar servicio INVT | REQUEST: " + cri, e);
                     ErrorHandler eh = new ErrorHandler();
@@ -1364,9 +1367,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     response = cliet.ConsultarDisponibilidadSku(cri);
+                    cliet.Close();
                 }
                 catch (Exception e)
                 {
+                    cliet.Abort();
                     response.Ok = false;
                     Exception ee = new Exception("error al llamar servicio INVENT BUS para Ucontact: " + cri, e);
                     ErrorHandler eh = new ErrorHandler();
@@ -1512,9 +1517,11 @@ namespace WcfLanlanixCart
                 try
                 {
                     response = cliet.ConsultarDisponibilidadSku(cri);
+                    cliet.Close();
                 }
                 catch (Exception e)
                 {
+                    cliet.Abort();
                     response.Ok = false;
                     Exception ee = new Exception("error al llamar servicio INVENT BUS para Ucontact: " + cri, e);
                     ErrorHandler eh = new ErrorHandler();
@@ -2501,6 +2508,8 @@ namespace WcfLanlanixCart
                         {
                             Lanlanix.BLCart.ExternalPurchase.CartDTO.RemoveExternalPurchase(IDPurchase.Value);
                             response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR002", Description = "No se puedo guardar la compra" };
+                            response.Success = false;
+                            return response;
                         }
                         else
                         {
@@ -2516,6 +2525,7 @@ namespace WcfLanlanixCart
                     else
                     {
                         response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR002", Description = "No se puedo guardar la compra" };
+                        response.Success = false;
                     }
                 }
                 else

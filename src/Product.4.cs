@@ -524,8 +524,7 @@ namespace WcfLanlanixCart
         }
 
         /// <summary>
-        /// The idProductSet parameter is not passed to the business layer, and the response matches
-        /// GetAllActiveProductSet.
+        /// Returns the products of the given product set.
         /// </summary>
         public ResponseObject GetProductFromProductSet(int idProductSet)
         {
@@ -536,15 +535,15 @@ namespace WcfLanlanixCart
                 lvResult.IsValid = true;
                 lvResult.WithErrors = false;
                 lvResult.Messages = new System.Collections.Generic.List<string>() { "OK0001" };
-                var lvReturn = new Lanlanix.BLCart.Product.ProductSet().GetAllActiveProductSet();
+                var lvReturn = Lanlanix.BLCart.Product.ProductSet.GetProductSetProducts(idProductSet, 0);
 
-                if (lvReturn.Count() == 0)
+                if (lvReturn == null || lvReturn.Count() == 0)
                 {
                     lvResult.Messages = new System.Collections.Generic.List<string>() { "INF0001" };
                     lvResult.IsValid = false;
                 }
 
-                lvResult.Parameters = ResponseObject.Serialize<System.Collections.Generic.List<Lanlanix.BLCart.Product.ProductSet>>(lvReturn);
+                lvResult.Parameters = ResponseObject.Serialize<System.Collections.Generic.List<Lanlanix.BLCart.Product.Product>>(lvReturn);
 
             }
             catch (Exception ex)
@@ -559,17 +558,26 @@ namespace WcfLanlanixCart
 
         public ResponseObject GetProductSetProducts(string IdProductSet)
         {
-            // The id is parsed here, outside the try block in GetProductSetProductsLocal. A
-            // non-numeric or out-of-range id therefore raises out of the operation instead of
-            // producing a ResponseObject.
-            return GetProductSetProductsLocal(Int32.Parse(IdProductSet));
+            // A non-numeric or out-of-range id gives the error response.
+            int lvIdProductSet;
+            if (!Int32.TryParse(IdProductSet, out lvIdProductSet))
+            {
+                ResponseObject lvResult = new ResponseObject();
+                return lvResult.ErrorResponseResult(lvResult);
+            }
+            return GetProductSetProductsLocal(lvIdProductSet);
         }
          
         public ResponseObject GetProductSetProductsWithShop(string IdProductSet, string IdShop)
         {
-            // Both ids are parsed outside any try block, so invalid text for either one raises out
-            // of the operation rather than returning an error response.
-            return GetProductSetProductsLocal(Int32.Parse(IdProductSet), Int32.Parse(IdShop));
+            // Invalid text for either id gives the error response.
+            int lvIdProductSet, lvIdShop;
+            if (!Int32.TryParse(IdProductSet, out lvIdProductSet) || !Int32.TryParse(IdShop, out lvIdShop))
+            {
+                ResponseObject lvResult = new ResponseObject();
+                return lvResult.ErrorResponseResult(lvResult);
+            }
+            return GetProductSetProductsLocal(lvIdProductSet, lvIdShop);
         }
 
         /// <summary>

@@ -480,7 +480,22 @@ namespace WcfLanlanixCart
                 response.WithErrors = false;
                 response.Messages = new List<string>() { "OK0001" };
 
-                bool InactivateClientRecentSearchResult = Lanlanix.BLCart.Product.RecentSearch.InactivateClientRecentSearchByID(Int32.Parse(IDRecentSearch));
+                // Con token, solo se inactiva una búsqueda del cliente del token
+                WebHeaderCollection myWebHeaderCollection = System.ServiceModel.Web.WebOperationContext.Current.IncomingRequest.Headers;
+                int? idClient = null;
+                if (Settings.UserTokenRequired || Settings.SecurityTokenSource.Split(',').Contains(myWebHeaderCollection["Source"]))
+                {
+                    var expired = false;
+                    if (!int.TryParse(Encryption.DecryptToken(myWebHeaderCollection["UserToken"], out expired), out int tokenClient) || expired)
+                    {
+                        response.Messages = new List<string>() { "TOKEN0001" };
+                        response.IsValid = false;
+                        return response;
+                    }
+                    idClient = tokenClient;
+                }
+
+                bool InactivateClientRecentSearchResult = Lanlanix.BLCart.Product.RecentSearch.InactivateClientRecentSearchByID(Int32.Parse(IDRecentSearch), idClient);
 
                 response.Parameters = Shared.Request.ResponseObject.Serialize(InactivateClientRecentSearchResult);
 

@@ -45,9 +45,7 @@ namespace WcfLanlanixCart
                 // and yields an error response.
                 List<ProductCopy> productsCart = productCart.GetFullProductBySKU2(Int16.Parse(IDProductCategory), Int32.Parse(IdShop), Int32.Parse(IdDeliveryMethod), SKU);
                 ProductCopy oProductCart = productsCart == null || ((productsCart != null) && (productsCart.Count() == 0)) ? null : productsCart[0];
-                // A null list throws here and goes to the outer catch, even though the line above
-                // treats null as "no product".
-                if (productsCart.Count() == 0)
+                if (oProductCart == null)
                 {
                     // With no product, the response is marked invalid and Parameters holds the
                     // serialized null product.

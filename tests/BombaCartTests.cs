@@ -14,9 +14,9 @@ namespace Lanlanix.Tests
     {
         const string B = "BombaCart.svc/";
 
-        internal static JObject Call(string service, string operation, object body)
+        internal static JObject Call(string service, string operation, object body, params string[] headers)
         {
-            return PostJson(service + operation, JObject.FromObject(body).ToString());
+            return PostJson(service + operation, JObject.FromObject(body).ToString(), headers);
         }
 
         static JObject Bomba(string operation, object body)

@@ -198,7 +198,7 @@ namespace Lanlanix.Tests
             var saved = (string)Payload(confirm)["IDSavedCard"];
             Assert.True((bool)Payload(Call("InactivateSavedCard/", new { IDSavedCard = saved })));
             Assert.False((bool)Payload(Call("InactivateSavedCard/", new { IDSavedCard = saved })));
-            var history = Payload(Get(C + "GetPurchaseByIDClientJSON/1/1/100"))["Purchases"];
+            var history = Payload(Get(C + "GetPurchaseByIDClientJSON/1/1/100", TokenOf(1)))["Purchases"];
             Assert.Equal(3, (int)history.Single(p => (string)p["InvoiceNumber"] == invoice)["Status"]);
         }
 
@@ -227,10 +227,10 @@ namespace Lanlanix.Tests
             Assert.True((bool)Call("APPCheckout3DSecure", new { InvoiceNumber = invoice, FACRedirect3DSecureResponse = new { OrderID = invoice } })["IsValid"]);
             AssertCode("APPVAL0001", Call("APPCheckout3DSecure", new { InvoiceNumber = invoice, FACRedirect3DSecureResponse = new { OrderID = invoice } }));
             AssertCode("APPVAL0001", Call("APPPreorder3DSecure", new { IDClient = 1, Amount = 2500m, PaymentExtraInfo = Card(Approved), InvoiceNumber = invoice, Source = "APP" }));
-            var answer = Get(C + "GetAPPFACResponse/" + invoice + "/appfac/appfac-local-password");
+            var answer = Get(C + "GetAPPFACResponse/" + invoice, "pUser", "appfac", "pPassword", "appfac-local-password");
             Assert.Equal(2500m, (decimal)answer["Amount"]);
             Assert.Equal(1, (int)answer["Response"]);
-            Assert.Equal(JTokenType.Null, Get(C + "GetAPPFACResponse/" + invoice + "/appfac/wrong")["Responsetext"].Type);
+            Assert.Equal(JTokenType.Null, Get(C + "GetAPPFACResponse/" + invoice, "pUser", "appfac", "pPassword", "wrong")["Responsetext"].Type);
         }
 
         [Fact]
@@ -249,11 +249,12 @@ namespace Lanlanix.Tests
             var cart = ReadyCart("1004", 2);
             long purchase = (long)Payload(Call("Preorder", new { IdCart = cart, IdClient = 2, PaymentExtraInfo = Card(Approved) }))["IDPurchase"];
             AssertCode("TOKEN0001", Get(C + "FailedPurchaseRollback/" + purchase + "/2", "source", "APP", "usertoken", Encryption.GenerateToken("1")));
-            Assert.False((bool)Payload(Get(C + "FailedPurchaseRollback/" + purchase + "/1")));
+            Assert.False((bool)Payload(Get(C + "FailedPurchaseRollback/" + purchase + "/1", TokenOf(1))));
+            AssertCode("TOKEN0003", Get(C + "FailedPurchaseRollback/" + purchase + "/2", "source", "WEB"));
             var rollback = Get(C + "FailedPurchaseRollback/" + purchase + "/2", "source", "APP", "usertoken", Encryption.GenerateToken("2"));
             Assert.True((bool)Payload(rollback));
             Assert.Equal(0, (int)Summary(cart)["CartStatus"]);
-            Assert.Equal("ROLLB0001", Code(Get(C + "FailedPurchaseRollback/" + purchase + "/9")));
+            Assert.Equal("ROLLB0001", Code(Get(C + "FailedPurchaseRollback/" + purchase + "/9", TokenOf(9))));
         }
 
         [Fact]
@@ -285,7 +286,7 @@ namespace Lanlanix.Tests
             Assert.Equal("FAVVAL0004", Code(Call("SaveCartAsFavorite", new { IdCart = cart, IdClient = 1, FavoriteOrderName = name })));
             Assert.True((bool)Call("SaveCartAsFavorite", new { IdCart = cart, IdClient = 2, FavoriteOrderName = name })["IsValid"]);
             Assert.Equal("FAVVAL0005", Code(Call("SaveCartAsFavorite", new { IdCart = cart, IdClient = 2, FavoriteOrderName = name })));
-            int order = (int)Payload(Get(C + "GetFavoriteOrders/2")).Single(o => (string)o["Name"] == name)["IDClientFavoriteOrder"];
+            int order = (int)Payload(Get(C + "GetFavoriteOrders/2", TokenOf(2))).Single(o => (string)o["Name"] == name)["IDClientFavoriteOrder"];
             AssertCode("TOKEN0003", Get(C + "GetFavoriteOrders/2", "source", "APP"));
             var newCart = Guid.NewGuid();
             var loaded = Payload(Call("LoadFavoriteOrder", new { IdCart = newCart, IdClient = 2, IdFavoriteOrder = order }));
@@ -300,7 +301,7 @@ namespace Lanlanix.Tests
         {
             var cart = ReadyCart("1008", 2);
             Call("CartCheckout", new { IdCart = cart, PaymentExtraInfo = Card(Approved) });
-            var purchases = Payload(Get(C + "GetPurchaseByIDClientJSON/2/1/100"))["Purchases"];
+            var purchases = Payload(Get(C + "GetPurchaseByIDClientJSON/2/1/100", TokenOf(2)))["Purchases"];
             var purchase = purchases.First(p => (string)p["IdCart"] == cart.ToString());
             Assert.Equal("1008", (string)purchase["Details"][0]["Sku"]);
             Assert.True((bool)Get(C + "CopyPurchaseToCart/" + purchase["IDPurchase"] + "/2")["Parameters"]);
@@ -308,7 +309,8 @@ namespace Lanlanix.Tests
             Assert.Contains("1008", open["ProductQueue"].Select(l => (string)l["Sku"]));
             AssertCode("TOKEN0004", Get(C + "GetPurchaseByIDClientJSON/x/1/10"));
             AssertCode("PROLIST0001", Get(C + "GetPurchaseByIDClientJSON/2/x/10"));
-            AssertCode("INF0001", Get(C + "GetPurchaseByIDClientJSON/3/1/10"));
+            AssertCode("INF0001", Get(C + "GetPurchaseByIDClientJSON/3/1/10", TokenOf(3)));
+            AssertCode("TOKEN0003", Get(C + "GetPurchaseByIDClientJSON/2/1/10", "source", "WEB"));
         }
 
         [Fact]

@@ -16,23 +16,33 @@ namespace Lanlanix.Tests
             return client.GetStringAsync(path).Result;
         }
 
-        // GET, with request headers given as name, value pairs
-        public static JObject Get(string path, params string[] headers)
+        // Sends the request with its headers given as name, value pairs
+        static HttpResponseMessage Send(HttpRequestMessage request, string[] headers)
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, path);
             for (int i = 0; i < headers.Length; i += 2)
                 request.Headers.Add(headers[i], headers[i + 1]);
-            return JObject.Parse(client.SendAsync(request).Result.Content.ReadAsStringAsync().Result);
+            return client.SendAsync(request).Result;
         }
 
-        public static HttpResponseMessage Post(string path, string json)
+        public static JObject Get(string path, params string[] headers)
         {
-            return client.PostAsync(path, new StringContent(json, Encoding.UTF8, "application/json")).Result;
+            return JObject.Parse(Send(new HttpRequestMessage(HttpMethod.Get, path), headers).Content.ReadAsStringAsync().Result);
         }
 
-        public static JObject PostJson(string path, string json)
+        public static HttpResponseMessage Post(string path, string json, params string[] headers)
         {
-            return JObject.Parse(Post(path, json).Content.ReadAsStringAsync().Result);
+            return Send(new HttpRequestMessage(HttpMethod.Post, path) { Content = new StringContent(json, Encoding.UTF8, "application/json") }, headers);
+        }
+
+        public static JObject PostJson(string path, string json, params string[] headers)
+        {
+            return JObject.Parse(Post(path, json, headers).Content.ReadAsStringAsync().Result);
+        }
+
+        // The usertoken header of the signed-in client
+        public static string[] TokenOf(object idClient)
+        {
+            return new[] { "usertoken", Lanlanix.BLCart.Setting.Encryption.GenerateToken(idClient.ToString()) };
         }
 
         // The payload of a ResponseObject, which the services send as a JSON text

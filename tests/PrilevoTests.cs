@@ -172,6 +172,7 @@ namespace Lanlanix.Tests
             var bad = Prilevo("SaveExternalPurchase", new { request.IDClient, request.IdShop, request.IdDeliveryMethod, request.IdPaymentMethod, request.Authorization,
                 request.Products, ArrayOfInventoryDetail = new[] { new { Sku = "1001", ShopCode = "SJ01", Quantity = 1 } } });
             Assert.Equal("ERROR002", (string)bad["Response"]["Code"]);
+            Assert.False((bool)bad["Success"]);
         }
 
         [Fact]

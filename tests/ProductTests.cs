@@ -148,7 +148,7 @@ namespace Lanlanix.Tests
             AssertCode("TOKEN0001", Get(P + "InactivateAllClientRecentSearches/" + client, "Source", "APP", "UserToken", otherToken));
             AssertCode("TOKEN0003", Get(P + "InactivateAllClientRecentSearches/" + client, "Source", "APP"));
             AssertCode("TOKEN0004", Get(P + "InactivateAllClientRecentSearches/x"));
-            Assert.True((bool)Get(P + "InactivateAllClientRecentSearches/" + client)["IsValid"]);
+            Assert.True((bool)Get(P + "InactivateAllClientRecentSearches/" + client, TokenOf(client))["IsValid"]);
             AssertCode("INF0001", PostJson(P + "GetClientRecentSearch", body));
         }
 
@@ -159,8 +159,9 @@ namespace Lanlanix.Tests
             PostJson(P + "SaveRecentSearch", "{\"Argument\":\"champu\",\"IDClient\":" + client + "}");
             string body = "{\"IdClient\":" + client + ",\"Top\":0,\"UserToken\":\"" + Encryption.GenerateToken(client.ToString()) + "\"}";
             int id = (int)Payload(PostJson(P + "GetClientRecentSearch", body))[0]["IDRecentSearch"];
-            Assert.True((bool)Payload(Get(P + "InactivateClientRecentSearchByID/" + id)));
-            Assert.False((bool)Payload(Get(P + "InactivateClientRecentSearchByID/" + id)));
+            Assert.False((bool)Payload(Get(P + "InactivateClientRecentSearchByID/" + id, TokenOf(client + 1))));
+            Assert.True((bool)Payload(Get(P + "InactivateClientRecentSearchByID/" + id, TokenOf(client))));
+            Assert.False((bool)Payload(Get(P + "InactivateClientRecentSearchByID/" + id, TokenOf(client))));
         }
 
         [Fact]
@@ -257,7 +258,8 @@ namespace Lanlanix.Tests
         [Fact]
         public void ClientFavoriteProductsPage()
         {
-            Assert.Equal(new[] { "1001", "1007" }, PageSkus(Get(P + "GetClientFavoriteProductsJSON/1/1/10")));
+            Assert.Equal(new[] { "1001", "1007" }, PageSkus(Get(P + "GetClientFavoriteProductsJSON/1/1/10", TokenOf(1))));
+            AssertCode("TOKEN0003", Get(P + "GetClientFavoriteProductsJSON/1/1/10", "source", "WEB"));
             AssertCode("TOKEN0004", Get(P + "GetClientFavoriteProductsJSON/x/1/10"));
             AssertCode("PROLIST0001", Get(P + "GetClientFavoriteProductsJSON/1/x/10"));
             AssertCode("PROLIST0002", Get(P + "GetClientFavoriteProductsJSON/1/1/x"));

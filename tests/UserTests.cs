@@ -48,7 +48,7 @@ namespace Lanlanix.Tests
         {
             var signedIn = Payload(User("VaidateUserAccount", new { Login = Ana, Password = "Clave-Ana1" }));
             string token = (string)signedIn["UserToken"];
-            var addresses = Payload(Call(U, "GetClientAddressProfile", new { IdClient = 1 }));
+            var addresses = Payload(Call(U, "GetClientAddressProfile", new { IdClient = 1 }, "usertoken", token));
             Assert.Equal("Casa", (string)addresses.Single()["Name"]);
             var headers = new[] { "source", "APP", "usertoken", token };
             AssertCode("TOKEN0001", Get(U + "GetAllActiveSavedCardsByIDClient/2", headers));
@@ -73,7 +73,7 @@ namespace Lanlanix.Tests
             AssertCode("INF0001", Get(U + "GetAccountValidationStatus/nadie@example.com"));
             int id = (int)Payload(Get(U + "GetClientByEmailFullData/" + email))["IDClient"];
             Assert.False((bool)Payload(Get(U + "VerifyInformedConsent/" + email)));
-            Assert.True((bool)Payload(Get(U + "UpdateInformedConsent/" + id)));
+            Assert.True((bool)Payload(Get(U + "UpdateInformedConsent/" + id, TokenOf(id))));
             Assert.True((bool)Payload(Get(U + "VerifyInformedConsent/" + email)));
         }
 
@@ -143,10 +143,10 @@ namespace Lanlanix.Tests
         [Fact]
         public void AddressesAndNearestShops()
         {
-            var near = Payload(User("GetClientAddressLocationProfile", new { IdClient = 2, Location = new { Latitude = 10.0m, Longitude = -84.2m } }));
+            var near = Payload(Call(U, "GetClientAddressLocationProfile", new { IdClient = 2, Location = new { Latitude = 10.0m, Longitude = -84.2m } }, TokenOf(2)));
             Assert.Equal(new[] { "Casa de playa", "Oficina" }, near.Select(a => (string)a["Name"]));
-            AssertCode("INF0001", User("DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":1}" }));
-            Assert.True((bool)Payload(User("DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":2}" })));
+            AssertCode("INF0001", Call(U, "DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":1}" }, TokenOf(1)));
+            Assert.True((bool)Payload(Call(U, "DeleteAddress/", new { Parameters = "{\"IdClientAddress\":3,\"IdClient\":2}" }, TokenOf(2))));
             Assert.Equal("AL01", (string)Payload(User("GetNearestShopAndDeliveryArea", new { Location = new { Latitude = 10.01m, Longitude = -84.21m } }))["Shop"]["Code"]);
             Assert.Equal("SJ01", (string)Payload(User("GetNearestShopAndDeliveryArea", new { Location = new { Latitude = 9.998m, Longitude = -84.117m } }))["Shop"]["Code"]);
             var escazu = Payload(User("GetNearestShopAndDeliveryAreaAPIS", new { Location = new { Latitude = 9.9187m, Longitude = -84.1390m } }));
@@ -184,7 +184,7 @@ namespace Lanlanix.Tests
             Call("Cart.svc/", "AddPaymentMethodToCart", new { IdCart = cart, PaymentMethod = new { IDPaymentMethod = 1 } });
             var preorder = Payload(Call("Cart.svc/", "Preorder", new { IdCart = cart, IdClient = 2, PaymentExtraInfo = Card(Approved), IsCardToSave = true }));
             string saved = (string)Payload(Call("Cart.svc/", "OrderConfirm", new { PaymentExtraInfo = Card(Approved, (string)preorder["OrderId"]) }))["IDSavedCard"];
-            var cards = Payload(Get(U + "GetAllActiveSavedCardsByIDClient/2"));
+            var cards = Payload(Get(U + "GetAllActiveSavedCardsByIDClient/2", TokenOf(2)));
             Assert.Equal("411111******1111", (string)cards.Single(c => (string)c["IDSavedCard"] == saved)["CardMask"]);
             Assert.True((bool)Payload(Get(U + "InactivateSavedCard/" + saved)));
             AssertCode("INF0001", Get(U + "InactivateSavedCard/" + saved));

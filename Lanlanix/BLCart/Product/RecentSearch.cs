@@ -92,11 +92,12 @@ namespace Lanlanix.BLCart.Product
             }
         }
 
-        public static bool InactivateClientRecentSearchByID(int idRecentSearch)
+        // idClient, cuando viene, debe ser el dueño de la búsqueda
+        public static bool InactivateClientRecentSearchByID(int idRecentSearch, int? idClient)
         {
             using (var db = new LanlanixBaseCartEntities())
             {
-                var search = db.RecentSearches.FirstOrDefault(s => s.IDRecentSearch == idRecentSearch && s.IsActive);
+                var search = db.RecentSearches.FirstOrDefault(s => s.IDRecentSearch == idRecentSearch && s.IsActive && (idClient == null || s.IDClient == idClient));
                 if (search == null)
                     return false;
                 search.IsActive = false;
