@@ -4,6 +4,9 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 
+// The classes share the seeded clients and their open carts, so they run one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Lanlanix.Tests
 {
     // Calls the services as a client does, at the base URL that run.sh gives.
