@@ -18,6 +18,9 @@ DB_USER=lanlanix
 DB_PASSWORD=lanlanix
 BASE_URL="http://127.0.0.1:$HTTP_PORT"
 RUN=/tmp/lanlanix-run
+# Each WCF service (and the stand-ins' SOAP bus) keeps a pool thread waiting for requests. Mono's pool starts with one thread
+# per CPU, so calls out to the stand-ins waited seconds for a thread, and some failed; start with more.
+export MONO_THREADS_PER_CPU=16
 
 pgsql() { su postgres -c "psql -p $DB_PORT -v ON_ERROR_STOP=1 -qtA $*"; }
 
