@@ -935,7 +935,7 @@ namespace WcfLanlanixCart
                 loReturn.WithErrors = false;
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
-                var _0objGUID = Guid.Parse(request.IDCart);
+                var idCart = Guid.Parse(request.IDCart);
                 srf_inventory.ResponseObject objInqResponse = new srf_inventory.ResponseObject();
 
                 #region "Caja"
@@ -1078,7 +1078,7 @@ namespace WcfLanlanixCart
                             try
                             {
                                 var lstResults = lstResult.Where(a => a.InventoryDetailList != null && a.InventoryDetailList.Count > 0).ToList();
-                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(_0objGUID);
+                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(idCart);
 
                                 if (objCart != null && Settings.AllowDokkaCombos)
                                 {
@@ -1098,7 +1098,7 @@ namespace WcfLanlanixCart
                                             }
 
 
-                                            if (Combos.ValidateAddressProduct(parentSku, _0objGUID))
+                                            if (Combos.ValidateAddressProduct(parentSku, idCart))
                                             {
                                                 if (Combos.GetCombosFromDokka(parentSku, sShopCode, Guid.Parse(request.IDCart)).Contains("\"Ok\":true"))
                                                 {
@@ -1165,7 +1165,7 @@ namespace WcfLanlanixCart
                 loReturn.WithErrors = false;
                 loReturn.IsValid = true;
                 loReturn.Messages = new List<string> { "OK0001" };
-                var _0objGUID = Guid.Parse(request.IDCart);
+                var idCart = Guid.Parse(request.IDCart);
                 var objInqResponse = new srf_inventory.ResponseObject();
 
                 string requestInvent = Lanlanix.BLPrilevo.Inventory.InventoryResponse.GetDokkaInventoryRequest(request.IDCart, request.Skus);
@@ -1295,7 +1295,7 @@ namespace WcfLanlanixCart
                             try
                             {
                                 var lstResults = lstResult.Where(a => a.InventoryDetailList != null && a.InventoryDetailList.Count > 0).ToList();                               
-                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(_0objGUID);
+                                Lanlanix.BLCart.Cart.Cart objCart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(idCart);
 
                                 if (objCart != null && Settings.AllowDokkaCombos)
                                 {
@@ -1314,7 +1314,7 @@ namespace WcfLanlanixCart
                                                 parentSku = item.Sku;
                                             }
 
-                                            if (Combos.ValidateAddressProduct(parentSku, _0objGUID))
+                                            if (Combos.ValidateAddressProduct(parentSku, idCart))
                                             {
                                                 if (Combos.GetCombosFromDokka(parentSku, sShopCode, Guid.Parse(request.IDCart)).Contains("\"Ok\":true"))
                                                 {
