@@ -2486,7 +2486,7 @@ namespace WcfLanlanixCart
                                 CouponsResponse coupon = new CouponsResponse();
                                 coupon.Code = item.Codigo;
                                 coupon.Message = item.Codigo + ": " + item.Estado.Mensaje;
-                                coupon.ListType = 1;
+                                coupon.ListType = (int)CouponsListType.Rejected;
                                 lstResult.Add(coupon);
                             }
                         }
@@ -2499,7 +2499,7 @@ namespace WcfLanlanixCart
                                 CouponsResponse coupon = new CouponsResponse();
                                 coupon.Code = item.Codigo;
                                 coupon.Message = item.Codigo + ": no aplicado";
-                                coupon.ListType = 0;
+                                coupon.ListType = (int)CouponsListType.ActiveNonApplied;
                                 lstResult.Add(coupon);
                             }
 
@@ -2517,7 +2517,7 @@ namespace WcfLanlanixCart
                                 CouponsResponse coupon = new CouponsResponse();
                                 coupon.Code = item.Codigo;
                                 coupon.Message = item.Codigo + ": " + item.Estado.Mensaje;
-                                coupon.ListType = 1;
+                                coupon.ListType = (int)CouponsListType.Rejected;
                                 lstResult.Add(coupon);
                             }
                         }
@@ -2529,7 +2529,7 @@ namespace WcfLanlanixCart
                                 CouponsResponse coupon = new CouponsResponse();
                                 coupon.Code = item.Codigo;
                                 coupon.Message = item.Codigo + ": no aplicado";
-                                coupon.ListType = 0;
+                                coupon.ListType = (int)CouponsListType.ActiveNonApplied;
                                 lstResult.Add(coupon);
                             }
 
