@@ -1525,7 +1525,6 @@ namespace WcfLanlanixCart
 
                         if (ShopSkus.Count > 1)
                         {
-                            //of the two skus one is product 5001
                             switch (Lanlanix.BLCart.Product.Product.ValidateSkuType(ShopSkus[0]))
                             {
                                 case (int)Constants.SkuType.Unit:
@@ -1685,7 +1684,6 @@ namespace WcfLanlanixCart
 
                         if (ShopSkus.Count > 1)
                         {
-                            //of the two skus one is product 5001
                             switch (Lanlanix.BLCart.Product.Product.ValidateSkuType(ShopSkus[0]))
                             {
                                 case (int)Constants.SkuType.Unit:
