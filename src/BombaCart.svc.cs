@@ -2733,9 +2733,9 @@ namespace WcfLanlanixCart
 
         public bool SendToPrilevo()
         {
-            CartCheckoutPrilevo Ccf = new CartCheckoutPrilevo();
+            CartCheckoutPrilevo loCart = new CartCheckoutPrilevo();
 
-            Ccf.SendToPrilevo();
+            loCart.SendToPrilevo();
             return true;
         }
     }
