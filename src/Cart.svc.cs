@@ -1553,7 +1553,7 @@ namespace WcfLanlanixCart
                     if (IDClient == tokenResponse && isExpired == false)
                     {
                         success = Lanlanix.BLCart.Cart.Cart.FailedPurchaseRollback(
-                                        (long)int.Parse(IDPurchase), int.Parse(IDClient), 6);
+                                        int.Parse(IDPurchase), int.Parse(IDClient), 6);
                         response.IsValid = success;
                         if (!success)
                         {
@@ -1569,7 +1569,7 @@ namespace WcfLanlanixCart
                 else
                 {
                     success = Lanlanix.BLCart.Cart.Cart.FailedPurchaseRollback(
-                                        (long)int.Parse(IDPurchase), int.Parse(IDClient), 6);
+                                        int.Parse(IDPurchase), int.Parse(IDClient), 6);
                     response.IsValid = success;
                     if (!success)
                     {
@@ -1601,8 +1601,8 @@ namespace WcfLanlanixCart
             {
                 ClientFavoriteOrder lvFavoriteOrder = new ClientFavoriteOrder
                 {
-                    IDClient = Convert.ToInt32(CartInfo.IdClient),
-                    IDClientFavoriteOrder = Convert.ToInt32(CartInfo.IdFavoriteOrder)
+                    IDClient = CartInfo.IdClient,
+                    IDClientFavoriteOrder = CartInfo.IdFavoriteOrder
                 };
                 response.IsValid = lvFavoriteOrder.DeleteFavoriteOrder();
 
@@ -2599,7 +2599,7 @@ namespace WcfLanlanixCart
                     {
                         decimal TAXERate = Settings.DefaultTaxPercent;
 
-                        decimal costWithoutTax = (decimal)(resultUberResponse["fee"].Value<long>() / 100m);
+                        decimal costWithoutTax = resultUberResponse["fee"].Value<long>() / 100m;
                         decimal cost = costWithoutTax;
                         decimal MoneyTax = (cost / 100) * TAXERate;
                         cost = cost + MoneyTax;
