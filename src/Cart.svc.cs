@@ -2709,9 +2709,9 @@ namespace WcfLanlanixCart
                             response.Success = false;
                             return response;
                         }
-                        new Lanlanix.BLCart.Cart.Cart().UpdatePurchaseStatus(IDPurchase.Value, 1);
+                        new Lanlanix.BLCart.Cart.Cart().UpdatePurchaseStatus(IDPurchase.Value, Purchase.New);
                         PurchaseManager.UpdateFlags(PurchaseManager.PurchaseFlags.Stocked, IDPurchase.Value, true);
-                        new Lanlanix.BLCart.Cart.Cart().UpdatePurchaseStatus(IDPurchase.Value, 3);
+                        new Lanlanix.BLCart.Cart.Cart().UpdatePurchaseStatus(IDPurchase.Value, Purchase.Processed);
                         PurchaseManager.UpdateFlags(PurchaseManager.PurchaseFlags.AuthorizedPreorder, IDPurchase.Value, true);
                         PurchaseManager.UpdateFlags(PurchaseManager.PurchaseFlags.Authorized, IDPurchase.Value, true);
 
