@@ -1950,7 +1950,7 @@ namespace WcfLanlanixCart
                     lvCartProduct.InEdition = false;
                     lvCartProduct.LocalCartProductId = 0;
 
-                    Lanlanix.BLCart.Cart.Cart lvCart = new Lanlanix.BLCart.Cart.Cart { IdCart = lvCartInfo.IdCart, Client = new ClientInfo { IdClient = lvCartInfo.IdClient } }.GetOrCreateCart(); ;
+                    Lanlanix.BLCart.Cart.Cart lvCart = new Lanlanix.BLCart.Cart.Cart { IdCart = lvCartInfo.IdCart, Client = new ClientInfo { IdClient = lvCartInfo.IdClient } }.GetOrCreateCart();
                     //Lo agrego al carrito
                     if (lvCart.AddProduct(lvCartProduct))
                     {
