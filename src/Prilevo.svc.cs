@@ -851,8 +851,8 @@ namespace WcfLanlanixCart
                             resultResponse.IsValid = false;
                             resultResponse.Messages = new List<string>() { "INF0001" };
                             Exception ee = new Exception("Error al llamar api google |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request), null);
-                            new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
-                            new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                            new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                            new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                             if (e.Message.Contains("timed out") || e.Message.Contains("timeout"))
                             {
                                 resultResponse.Messages = new List<string>() { "CODETIMEOUT0001" };
@@ -922,7 +922,7 @@ namespace WcfLanlanixCart
                     resultResponse.Messages = new List<string>() { "INF0001" };
                     var ok = ResponseObject.Deserialize<List<WcfLanlanixCart.srf_inventory.Message>>(Convert.ToString(response.Messages));
                     Exception e = new Exception("Error al obtener inventario |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request) + " |  " + Convert.ToString(response.Messages), null);
-                    new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                    new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 }
 
                 #endregion
@@ -934,8 +934,8 @@ namespace WcfLanlanixCart
             catch (Exception e)
             {
                 Exception ee = new Exception("Error al obtener inventario |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
-                new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 resultResponse = resultResponse.ErrorResponseResult(resultResponse);
 
                 Lanlanix.BLPrilevo.Inventory.InventoryResponse.DeleteProductInventotyByIDCart(request.IDCart);
@@ -1061,8 +1061,8 @@ namespace WcfLanlanixCart
                             resultResponse.IsValid = false;
                             resultResponse.Messages = new List<string>() { "INF0001" };
                             Exception ee = new Exception("Error al llamar api google |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request), null);
-                            new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
-                            new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                            new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                            new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                             if (e.Message.Contains("timed out") || e.Message.Contains("timeout"))
                             {
                                 resultResponse.Messages = new List<string>() { "CODETIMEOUT0001" };
@@ -1145,7 +1145,7 @@ namespace WcfLanlanixCart
                     resultResponse.Messages = new List<string>() { "INF0001" };
                     var ok = ResponseObject.Deserialize<List<WcfLanlanixCart.srf_inventory.Message>>(Convert.ToString(respDokka.Messages));
                     Exception e = new Exception("Error al obtener inventario |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request) + " |  " + Convert.ToString(respDokka.Messages), null);
-                    new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                    new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 }
 
                 #endregion
@@ -1157,8 +1157,8 @@ namespace WcfLanlanixCart
             catch (Exception e)
             {
                 Exception ee = new Exception("Error al obtener inventario |  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.Inventory.SearchInventory>(request), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
-                new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 resultResponse = resultResponse.ErrorResponseResult(resultResponse);
 
                 Lanlanix.BLPrilevo.Inventory.InventoryResponse.DeleteProductInventotyByIDCart(request.IDCart);
@@ -1259,7 +1259,7 @@ namespace WcfLanlanixCart
                     resultResponse.Messages = new List<string>() { "INF0001" };
                     var ok = ResponseObject.Deserialize<List<WcfLanlanixCart.srf_inventory.Message>>(Convert.ToString(response.Messages));
                     Exception e = new Exception("Error al obtener inventario |  " + Convert.ToString(response.Messages), null);
-                    new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                    new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 }
 
 
@@ -1454,7 +1454,7 @@ namespace WcfLanlanixCart
                     resultResponse.IsValid = false;
                     resultResponse.Messages = new List<string>() { "INF0002" };
                     Exception e = new Exception("Error al obtener inventario desde meldetor |  " + Convert.ToString(response.Messages), null);
-                    new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                    new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 }
 
                 #endregion
@@ -1463,7 +1463,7 @@ namespace WcfLanlanixCart
             }
             catch (Exception e)
             {
-                new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 resultResponse = resultResponse.ErrorResponseResult(resultResponse);
                 return resultResponse;
             }
@@ -1604,7 +1604,7 @@ namespace WcfLanlanixCart
                     resultResponse.IsValid = false;
                     resultResponse.Messages = new List<string>() { "INF0002" };
                     Exception e = new Exception("Error al obtener inventario desde meldetor |  " + Convert.ToString(response.Messages), null);
-                    new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                    new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 }
 
                 #endregion
@@ -1613,7 +1613,7 @@ namespace WcfLanlanixCart
             }
             catch (Exception e)
             {
-                new ErrorHandler().ErrorLog((Exception)e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 resultResponse = resultResponse.ErrorResponseResult(resultResponse);
                 return resultResponse;
             }
@@ -2093,7 +2093,7 @@ namespace WcfLanlanixCart
             {
                 new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 Exception ee = new Exception("Error al Obtener carrito:  " + Lanlanix.Shared.Request.ResponseObject.Serialize<CartRequest>(CartIndent), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 response = response.ErrorResponseResult(response);
                 return response;
             }
@@ -2127,7 +2127,7 @@ namespace WcfLanlanixCart
             {
                 new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 Exception ee = new Exception("Error al Obtener productos del carrito:  " + Lanlanix.Shared.Request.ResponseObject.Serialize<CartRequest>(CartIndent), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 response = response.ErrorResponseResult(response);
                 return response;
             }
@@ -2163,7 +2163,7 @@ namespace WcfLanlanixCart
             {
                 new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 Exception ee = new Exception("Error al Obtener carrito:  " + Lanlanix.Shared.Request.ResponseObject.Serialize<CartRequest>(CartIndent), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 response = response.ErrorResponseResult(response);
                 return response;
             }
@@ -2393,7 +2393,7 @@ namespace WcfLanlanixCart
             catch (Exception e)
             {
                 Exception ee = new Exception("ApplyCouponsFromDokka/" + IDCart, null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 response = response.ErrorResponseResult(response);
                 if (e.Message.Contains("timed out") || e.Message.Contains("timeout"))
@@ -2540,7 +2540,7 @@ namespace WcfLanlanixCart
             {
                 new ErrorHandler().ErrorLog(e, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 Exception ee = new Exception("Error al insertar orden externa:  " + Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLCart.ExternalPurchase.ExternalPurchaseRequest>(request), null);
-                new ErrorHandler().ErrorLog((Exception)ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
+                new ErrorHandler().ErrorLog(ee, short.Parse(System.Configuration.ConfigurationManager.AppSettings["IDSourceApp"]));
                 response.Success = false;
                 response.Response = new Lanlanix.BLCart.ExternalPurchase.Message() { Code = "ERROR001", Description = "Error interno del proceso" };
                 return response;
