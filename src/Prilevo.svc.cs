@@ -2409,16 +2409,16 @@ namespace WcfLanlanixCart
             Lanlanix.Shared.Request.ResponseObject result = new Lanlanix.Shared.Request.ResponseObject();
             try
             {
-                Guid cardI;
-                if (!Guid.TryParse(cartId, out cardI))
+                Guid idCart;
+                if (!Guid.TryParse(cartId, out idCart))
                 {
                     result.IsValid = false;
                     result.WithErrors = true;
                     result.Messages = new List<string>() { "PROLIST0003" };
                     return result;
                 }
-                bool res;
-                if (!bool.TryParse(isRequested, out res))
+                bool requested;
+                if (!bool.TryParse(isRequested, out requested))
                 {
                     result.IsValid = false;
                     result.WithErrors = true;
@@ -2426,23 +2426,23 @@ namespace WcfLanlanixCart
                     return result;
                 }
 
-                Lanlanix.BLCart.Cart.Cart Indent = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(Guid.Parse(cartId));
+                Lanlanix.BLCart.Cart.Cart cart = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(Guid.Parse(cartId));
                 result.IsValid = true;
-                if (Indent == null)
+                if (cart == null)
                 {
                     result.IsValid = false;
                     result.Messages = new List<string>() { "CARVAL0001" };
                     return result;
                 }
 
-                Indent.PurchaseInfo.IsSeniorDiscountApplied = bool.Parse(isRequested);
-                Indent.UpdateCartToDB();
+                cart.PurchaseInfo.IsSeniorDiscountApplied = bool.Parse(isRequested);
+                cart.UpdateCartToDB();
 
                 result.Messages = new List<string>() { "OK0001" };
 
-                if (!res)
+                if (!requested)
                 {
-                    CartCheckoutPrilevo.CleanExternalDiscountResponse(cardI);
+                    CartCheckoutPrilevo.CleanExternalDiscountResponse(idCart);
                 }
                 return result;
 
