@@ -436,7 +436,6 @@ namespace WcfLanlanixCart
 
                 DataTable canjes = new DataTable();
                 request = Lanlanix.BLCart.Setting.Settings.Base64Decode(request);
-                List<Lanlanix.BLPrilevo.Model.Exchange> exchanges = new List<Lanlanix.BLPrilevo.Model.Exchange>();
                 canjes = ResponseObject.Deserialize<DataTable>(request);
                 using (Lanlanix.BLPrilevo.Model.PELNEVOCartEntities Core = new Lanlanix.BLPrilevo.Model.PELNEVOCartEntities())
                 {
@@ -627,7 +626,6 @@ namespace WcfLanlanixCart
                 var req = GetExchangesII(request);
                 resUpdate = req.IsValid ? 1 : 0;
 
-                List<Lanlanix.BLPrilevo.Model.Exchange> exchanges = new List<Lanlanix.BLPrilevo.Model.Exchange>();
                 var jt = DataTableToJsonObj(request);
                 var ll = ResponseObject.Serialize<DataTable>(request);
 
@@ -2070,8 +2068,6 @@ namespace WcfLanlanixCart
             response.AllowApplyCoupons = Lanlanix.BLCart.Setting.Settings.AllowApplyCoupons;
             try
             {
-                List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> _productsDiscount = new List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>();
-                Lanlanix.BLCart.Cart.Cart BussinessCart = new Lanlanix.BLCart.Cart.Cart();
                 Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
                 if (temp == null)
                 {
@@ -2107,9 +2103,6 @@ namespace WcfLanlanixCart
             response.AllowApplyCoupons = Lanlanix.BLCart.Setting.Settings.AllowApplyCoupons;
             try
             {
-                List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> _productsDiscount = new List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>();
-
-                Lanlanix.BLCart.Cart.Cart BussinessCart = new Lanlanix.BLCart.Cart.Cart();
                 Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
                 if (temp == null)
                 {
@@ -2141,7 +2134,6 @@ namespace WcfLanlanixCart
             response.AllowApplyCoupons = Lanlanix.BLCart.Setting.Settings.AllowApplyCoupons;
             try
             {
-                List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo> _productsDiscount = new List<Lanlanix.BLPrilevo.srv_Discount.InfoArticulo>();
                 Lanlanix.BLCart.Cart.Cart temp = new Lanlanix.BLCart.Cart.Cart();
                 temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
@@ -2291,8 +2283,6 @@ namespace WcfLanlanixCart
                 response.WithErrors = false;
                 response.Messages = new List<string>() { "DKDISCOK0001" };
 
-                new List<string>();
-                new List<string>();
                 List<Lanlanix.BLPrilevo.CartProcess.CouponsResponse> responseCupons = new List<Lanlanix.BLPrilevo.CartProcess.CouponsResponse>();
                 string resultdescuentos = Lanlanix.BLPrilevo.CartProcess.CartCheckoutPrilevo.ApplyCouponsFromDokka(IDCart);
                 if (resultdescuentos != null && resultdescuentos != "")
