@@ -884,8 +884,7 @@ namespace WcfLanlanixCart
 
                                             foreach (var itemComb in temp.ProductQueue.Where(z => z.IsItForCombo == true))
                                             {
-                                                string skuCombo = "";
-                                                skuCombo = (itemComb.SelectedAttributes != null && itemComb.SelectedAttributes.Count > 0) ? itemComb.SelectedAttributes[0].Sku3 : itemComb.Sku;
+                                                string skuCombo = (itemComb.SelectedAttributes != null && itemComb.SelectedAttributes.Count > 0) ? itemComb.SelectedAttributes[0].Sku3 : itemComb.Sku;
 
                                                 if (Lanlanix.BLCart.Product.Combos.Combos.ValidateAddressProduct(skuCombo, IDCart))
                                                 {
@@ -1095,8 +1094,7 @@ namespace WcfLanlanixCart
 
                                             foreach (var itemComb in temp.ProductQueue.Where(z => z.IsItForCombo == true))
                                             {
-                                                string skuCombo = "";
-                                                skuCombo = (itemComb.SelectedAttributes != null && itemComb.SelectedAttributes.Count > 0) ? itemComb.SelectedAttributes[0].Sku3 : itemComb.Sku;
+                                                string skuCombo = (itemComb.SelectedAttributes != null && itemComb.SelectedAttributes.Count > 0) ? itemComb.SelectedAttributes[0].Sku3 : itemComb.Sku;
 
                                                 if (Lanlanix.BLCart.Product.Combos.Combos.ValidateAddressProduct(skuCombo, IDCart))
                                                 {
@@ -2134,8 +2132,7 @@ namespace WcfLanlanixCart
             response.AllowApplyCoupons = Lanlanix.BLCart.Setting.Settings.AllowApplyCoupons;
             try
             {
-                Lanlanix.BLCart.Cart.Cart temp = new Lanlanix.BLCart.Cart.Cart();
-                temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
+                Lanlanix.BLCart.Cart.Cart temp = Lanlanix.BLCart.Cart.Cart.LoadCartById<Lanlanix.BLCart.Cart.Cart>(CartIndent.IdCart);
 
                 if (temp == null)
                 {
