@@ -24,27 +24,27 @@ namespace WcfLanlanixCart
         /// </summary>
         public Lanlanix.BLCart.Product.Product getDummyProduct()
         {
-            return new Lanlanix.BLCart.Product.Product(); ;
+            return new Lanlanix.BLCart.Product.Product();
         }
 
         public ProductCategory getDummyProductCategory()
         {
-            return new ProductCategory(); ;
+            return new ProductCategory();
         }
 
         public ProductSet getDummyProductSet()
         {
-            return new ProductSet(); ;
+            return new ProductSet();
         }
 
         public ProductStep getDummyProductStep()
         {
-            return new ProductStep(); ;
+            return new ProductStep();
         }
 
         public LinkedProduct getDummyLinkedProduct()
         {
-            return new LinkedProduct(); ;
+            return new LinkedProduct();
         }
 
         public ProductBrand getDummyProductBrand()
