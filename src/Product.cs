@@ -131,18 +131,18 @@ namespace WcfLanlanixCart
                 ProductCategory dataClient = new ProductCategory();
                 // Each of the three arguments goes through short.Parse with no pre-check. Bad or
                 // out-of-range text throws and ends in the generic error response, not in INF0001.
-                List<ProductCategory> categoriesributorList = dataClient.GetCategoriesAndChildsByParentId(short.Parse(IDProductCategoryParent), short.Parse(level), short.Parse(top));
+                List<ProductCategory> categoryList = dataClient.GetCategoriesAndChildsByParentId(short.Parse(IDProductCategoryParent), short.Parse(level), short.Parse(top));
 
                 // An empty list still gets serialized below, so callers receive IsValid false
                 // together with an empty JSON array, not a missing payload.
-                if (categoriesributorList.Count() == 0)
+                if (categoryList.Count() == 0)
                 {
                     objRes.IsValid = false;
                     objRes.Messages = new List<string> { "INF0001" };
 
                 }
 
-                objRes.Parameters = ResponseObject.Serialize<List<ProductCategory>>(categoriesributorList);
+                objRes.Parameters = ResponseObject.Serialize<List<ProductCategory>>(categoryList);
                 return objRes;
 
             }
@@ -371,16 +371,16 @@ namespace WcfLanlanixCart
                 objRes.WithErrors = false;
                 objRes.Messages = new List<string> { "OK0001" };
                 Lanlanix.BLCart.Product.Product productclient = new Lanlanix.BLCart.Product.Product();
-                List<Lanlanix.BLCart.Product.Product> Product = productclient.GetAllProductsByFilter(short.Parse(IDProductCategory), int.Parse(IdShop), int.Parse(IdDeliveryMethod), int.Parse(IDProduct));
+                List<Lanlanix.BLCart.Product.Product> productList = productclient.GetAllProductsByFilter(short.Parse(IDProductCategory), int.Parse(IdShop), int.Parse(IdDeliveryMethod), int.Parse(IDProduct));
                 // Yields null when the filter returns no rows or a null list, so an empty result
                 // serializes as null rather than as an empty object. When several rows match, only
                 // the first is returned and the rest are dropped.
-                Lanlanix.BLCart.Product.Product productObject = Product == null || (Product != null && Product.Count() == 0) ? null : Product[0];
+                Lanlanix.BLCart.Product.Product productObject = productList == null || (productList != null && productList.Count() == 0) ? null : productList[0];
 
                 // Unlike the check above, this line does not guard against null, so a null list
                 // throws here and goes to the catch block, which logs it and returns the error
                 // result.
-                if (Product.Count() == 0)
+                if (productList.Count() == 0)
                 {
                     objRes.Messages = new List<string> { "INF0001" };
                     objRes.IsValid = false;
