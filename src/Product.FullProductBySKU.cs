@@ -26,22 +26,22 @@ namespace WcfLanlanixCart
                 response.WithErrors = false;
                 response.Messages = new System.Collections.Generic.List<string>() { "OK0001" };
 
-                var reqKey = WebOperationContext.Current.IncomingRequest.Headers["CartId"];
-                var ps = new Lanlanix.BLCart.Product.Product().GetFullProductBySKU(Int16.Parse(IDProductCategory), Int32.Parse(IdShop), Int32.Parse(IdDeliveryMethod), SKU);
+                var cartId = WebOperationContext.Current.IncomingRequest.Headers["CartId"];
+                var products = new Lanlanix.BLCart.Product.Product().GetFullProductBySKU(Int16.Parse(IDProductCategory), Int32.Parse(IdShop), Int32.Parse(IdDeliveryMethod), SKU);
                 Lanlanix.BLCart.Product.Product product = null;
 
-                if (ps != null && ps.Count() > 0)
-                    product = ps[0];
+                if (products != null && products.Count() > 0)
+                    product = products[0];
 
                 // If the lookup returned null, this Count() throws and the outer catch turns the
                 // call into an error response; an empty list instead gives INF0001 with IsValid
                 // false.
-                if (ps.Count() == 0)
+                if (products.Count() == 0)
                 {
                     response.Messages = new System.Collections.Generic.List<string>() { "INF0001" };
                     response.IsValid = false;
                 }
-                else if (Settings.AllowDokkaCombos && Settings.AllowDetailCombos && reqKey != null && reqKey != "")
+                else if (Settings.AllowDokkaCombos && Settings.AllowDetailCombos && cartId != null && cartId != "")
                 {
                     // Any failure while fetching or merging bundle offers is logged and swallowed,
                     // so the product is still returned without Combos.
@@ -58,7 +58,7 @@ namespace WcfLanlanixCart
                             // offers come before the variants' in the merged list.
                             if (!skuSet.Contains(SKU))
                             {
-                                var cb = Combos.GetCombosFromDokka(SKU, Settings.DefaultCombosShop, Guid.Parse(reqKey), 1);
+                                var cb = Combos.GetCombosFromDokka(SKU, Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                                 // Success is detected by the raw text "Ok":true, so the same flag
                                 // written with other spacing is treated as a failure and skipped.
                                 if (cb.Contains("\"Ok\":true"))
@@ -77,15 +77,15 @@ namespace WcfLanlanixCart
                                 }
                             }
 
-                            foreach (var en in product.ProductAttributes)
+                            foreach (var attribute in product.ProductAttributes)
                             {
                                 // Variants without a SKU are skipped because there is nothing to
                                 // look offers up by.
-                                if (!String.IsNullOrEmpty(en.SKU))
+                                if (!String.IsNullOrEmpty(attribute.SKU))
                                 {
-                                    if (!skuSet.Contains(en.SKU))
+                                    if (!skuSet.Contains(attribute.SKU))
                                     {
-                                        var cb = Combos.GetCombosFromDokka(en.SKU, Settings.DefaultCombosShop, Guid.Parse(reqKey), 1);
+                                        var cb = Combos.GetCombosFromDokka(attribute.SKU, Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                                         if (cb.Contains("\"Ok\":true"))
                                         {
                                             dynamic respu = JsonConvert.DeserializeObject(cb);
@@ -94,7 +94,7 @@ namespace WcfLanlanixCart
                                             if (resCombos != null && resCombos.Count > 0)
                                             {
                                                 combos.AddRange(resCombos);
-                                                skuSet.Add(en.SKU);
+                                                skuSet.Add(attribute.SKU);
                                             }
                                         }
                                     }
@@ -111,7 +111,7 @@ namespace WcfLanlanixCart
                         }
                         else
                         {
-                            var cb = Combos.GetCombosFromDokka(SKU, Settings.DefaultCombosShop, Guid.Parse(reqKey), 1);
+                            var cb = Combos.GetCombosFromDokka(SKU, Settings.DefaultCombosShop, Guid.Parse(cartId), 1);
                             if (cb.Contains("\"Ok\":true"))
                             {
                                 dynamic respu = JsonConvert.DeserializeObject(cb);
