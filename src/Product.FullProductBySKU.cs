@@ -105,8 +105,7 @@ namespace WcfLanlanixCart
                             {
                                 // Offers from the parent and all variants are validated together
                                 // in one pass.
-                                List<Combos> resCombos = Combos.ValidateCombos(combos);
-                                product.Combos = resCombos;
+                                product.Combos = Combos.ValidateCombos(combos);
                             }
                         }
                         else
