@@ -121,8 +121,7 @@ namespace WcfLanlanixCart
                                     if (combos.Count > 0)
                                     {
                                         //hacer valdiaciones
-                                        List<Combos.Combos> validCombos = Combos.Combos.ValidateCombos(combos);
-                                        data.Combos = validCombos;
+                                        data.Combos = Combos.Combos.ValidateCombos(combos);
                                     }
                                 }
                                 else
