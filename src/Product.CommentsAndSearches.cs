@@ -134,7 +134,6 @@ namespace WcfLanlanixCart
                             Taxes = item.Taxes.Value
                         });
                     }
-                    var test1 = ResponseObject.Serialize(request);
                     var results = Lanlanix.BLCart.Product.Sync.SyncProduct.SynchronizeProducts(request);
 
                     if (results.Count() > 0)
