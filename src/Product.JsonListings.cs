@@ -24,18 +24,18 @@ namespace WcfLanlanixCart
         {
             ResponseObject _response = new ResponseObject();
             string _message = "";
-            string serReponse = "";
+            string serviceResponse = "";
             try
             {
                 _response.IsValid = true;
                 _response.WithErrors = false;
-                Lanlanix.BLCart.Product.Product _recomendedProduct = new Lanlanix.BLCart.Product.Product();
-                string data = _recomendedProduct.InsertFlashSaleLog(request.Argument);
+                Lanlanix.BLCart.Product.Product _product = new Lanlanix.BLCart.Product.Product();
+                string data = _product.InsertFlashSaleLog(request.Argument);
                 if (data != null && data != "")
                 {
                     dynamic response = JsonConvert.DeserializeObject(data);
                     _message = response.Message.ToString();
-                    serReponse = response.ServiceResponse.ToString();
+                    serviceResponse = response.ServiceResponse.ToString();
                 }
                 else
                     _message = "INF0001";
@@ -47,7 +47,7 @@ namespace WcfLanlanixCart
                     _response.IsValid = false;
                 }
 
-                _response.Parameters = serReponse;
+                _response.Parameters = serviceResponse;
                 return _response;
             }
             catch (Exception ex)
@@ -92,15 +92,15 @@ namespace WcfLanlanixCart
                         if (comboList != null && comboList.Count > 0 && !string.IsNullOrEmpty(idCombo) && idCombo != "0")
                         {
                             // Solo el combo que nos interesa
-                            foreach (Lanlanix.BLCart.Product.Combos.Combos _tmpcom in comboList.Where(a => a.IdPack == idCombo))
+                            foreach (Lanlanix.BLCart.Product.Combos.Combos combo in comboList.Where(a => a.IdPack == idCombo))
                             {
-                                if (!string.IsNullOrEmpty(_tmpcom.Sku))
+                                if (!string.IsNullOrEmpty(combo.Sku))
                                 {
                                     try
                                     {
-                                        var listProd = new Lanlanix.BLCart.Product.Product().GetFullProductBySKU(0, 0, 0, _tmpcom.Sku);
+                                        var listProd = new Lanlanix.BLCart.Product.Product().GetFullProductBySKU(0, 0, 0, combo.Sku);
                                         if (listProd != null && listProd.Count > 0)
-                                            _tmpcom.Product = listProd[0];
+                                            combo.Product = listProd[0];
                                     }
                                     catch (Exception ex)
                                     {
@@ -351,8 +351,8 @@ namespace WcfLanlanixCart
 
                 #region const validations
 
-                Guid number;
-                if (!Guid.TryParse(idCart, out number))
+                Guid cartGuid;
+                if (!Guid.TryParse(idCart, out cartGuid))
                 {
                     _response.IsValid = false;
                     _response.WithErrors = true;
