@@ -50,8 +50,7 @@ namespace WcfLanlanixCart
                 response.WithErrors = false;
                 response.IsValid = true;
                 response.Messages = new List<string>(new string[] { "OK0001" });
-                var input = request;
-                List<Lanlanix.BLCart.Shop.Shop> shops = (new Lanlanix.BLCart.Shop.Shop()).GetShopsByShopType(input.ShopTypes, input.Argument, input.IdProvince, input.IdCanton, input.IdDistrict);
+                List<Lanlanix.BLCart.Shop.Shop> shops = (new Lanlanix.BLCart.Shop.Shop()).GetShopsByShopType(request.ShopTypes, request.Argument, request.IdProvince, request.IdCanton, request.IdDistrict);
                 if (shops.Count() == 0)
                 {
                     response.IsValid = false;
