@@ -221,9 +221,8 @@ namespace WcfLanlanixCart
                     response.Messages = new List<string> { "PROPTYP001" };
                     return response;
                 }
-                int _idShop = int.Parse(IDShop);
 
-                if (!Lanlanix.BLCart.Shop.Shop.ValidateIfItIsAValidShop(_idShop))
+                if (!Lanlanix.BLCart.Shop.Shop.ValidateIfItIsAValidShop(shopID))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -231,7 +230,7 @@ namespace WcfLanlanixCart
                     return response;
                 }
 
-                bool itsAvailable = Lanlanix.BLCart.Shop.Shop.CheckShopOpen(int.Parse(IDShop));
+                bool itsAvailable = Lanlanix.BLCart.Shop.Shop.CheckShopOpen(shopID);
                 response.Parameters = ResponseObject.Serialize(itsAvailable);
                 return response;
             }
