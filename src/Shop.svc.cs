@@ -298,13 +298,13 @@ namespace WcfLanlanixCart
                 response.IsValid = true;
                 response.WithErrors = false;
                 response.Messages = new List<string> { "OK0001" };
-                List<Lanlanix.BLCart.Shop.ShopPhoneType> shopType = Lanlanix.BLCart.Shop.ShopPhoneType.GetAllShopPhoneTypes();
-                if (shopType.Count <= 0)
+                List<Lanlanix.BLCart.Shop.ShopPhoneType> shopPhoneTypes = Lanlanix.BLCart.Shop.ShopPhoneType.GetAllShopPhoneTypes();
+                if (shopPhoneTypes.Count <= 0)
                 {
                     response.IsValid = false;
                     response.Messages = new List<string> { "INF0001" };
                 }
-                response.Parameters = ResponseObject.Serialize(shopType);
+                response.Parameters = ResponseObject.Serialize(shopPhoneTypes);
                 return response;
             }
             catch (Exception ex)
