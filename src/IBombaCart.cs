@@ -25,8 +25,8 @@ namespace WcfLanlanixCart
     public interface IBombaCart
     {
         /// <summary>
-        /// These parameterless operations have no Web attribute, so they are reachable only through
-        /// SOAP endpoints, not REST routes. They return the request and result types used by the
+        /// These parameterless operations have no Web attribute, so they answer POST at their names,
+        /// in XML. They return the request and result types used by the
         /// other operations.
         /// </summary>
         [OperationContract]
@@ -110,8 +110,8 @@ namespace WcfLanlanixCart
        )]
         ResponseObject SaveEncryptedClientCoupon(ResponseObject response);
         /// <summary>
-        /// This overload takes the request as a plain string and has no Web attribute, so only SOAP
-        /// clients can call it; the REST route is GetExchangesII.
+        /// This overload takes the request as a plain string and has no Web attribute, so it answers
+        /// POST at its name, in XML; the JSON route is GetExchangesII.
         /// </summary>
         [OperationContract]
         ResponseObject GetExchanges(string Request);

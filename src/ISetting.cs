@@ -19,8 +19,8 @@ namespace WcfLanlanixCart
 {
     /// <summary>
     /// WCF contract for cart settings and address lookups. Operations with a WebGet attribute are
-    /// reachable as HTTP GET under their UriTemplate; the rest are reachable only through SOAP
-    /// bindings.
+    /// reachable as HTTP GET under their UriTemplate; the rest answer POST at their operation name,
+    /// in XML.
     /// </summary>
     [ServiceContract]
     [ServiceKnownType(typeof(Settings))]
@@ -28,15 +28,15 @@ namespace WcfLanlanixCart
     public interface ISetting
     {
         /// <summary>
-        /// Has no WebGet, so it is not exposed over the REST endpoint; it carries the Settings type
-        /// in the contract.
+        /// Has no WebGet, so it answers POST at its name, in XML; it carries the Settings type in
+        /// the contract.
         /// </summary>
         [OperationContract]
         Settings getDummySettings();
 
         /// <summary>
-        /// Has no WebGet, so it is not exposed over REST; it carries the ImageFile type in the
-        /// contract.
+        /// Has no WebGet, so it answers POST at its name, in XML; it carries the ImageFile type in
+        /// the contract.
         /// </summary>
         [OperationContract]
         ImageFile getDummyImages();

@@ -23,8 +23,8 @@ namespace WcfLanlanixCart
     public interface IShop
     {
         /// <summary>
-        /// The getDummy operations have no WebGet or WebInvoke, so they stay off the REST endpoint
-        /// and only carry their types into the contract.
+        /// The getDummy operations have no WebGet or WebInvoke, so they answer POST at their names,
+        /// in XML, and carry their types into the contract.
         /// </summary>
         [OperationContract]
         Lanlanix.BLCart.Shop.Shop getDummyShop();
