@@ -34,3 +34,10 @@ namespace BLEcommerce.DAL.CartDAL.DAO.Model
     {
     }
 }
+
+namespace BLEcommerce.PetitionTrazability
+{
+    public static class NamespaceMarker
+    {
+    }
+}

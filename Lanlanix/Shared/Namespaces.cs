@@ -28,6 +28,13 @@ namespace Lanlanix.Shared.DEP.Request
     }
 }
 
+namespace Lanlanix.Shared.Exceptions
+{
+    public static class NamespaceMarker
+    {
+    }
+}
+
 namespace Lanlanix.Shared.Product.Attributes.Tras
 {
     public static class NamespaceMarker
