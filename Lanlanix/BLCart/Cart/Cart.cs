@@ -62,9 +62,6 @@ namespace Lanlanix.BLCart.Cart
         public bool? UseSavedCard { get; set; }
         public Guid? IDSavedCard { get; set; }
 
-        // Origen de las compras que hace este servicio
-        private const int SourceWebWcf = 7;
-
         #region Guardar y cargar
 
         private static XmlSerializer Serializer(Type type)
@@ -575,7 +572,7 @@ namespace Lanlanix.BLCart.Cart
             {
                 var purchase = new CatalogPurchase
                 {
-                    IDClient = Client.IdClient, IdCart = IdCart, Gateway = gateway, Source = SourceWebWcf, Status = status,
+                    IDClient = Client.IdClient, IdCart = IdCart, Gateway = gateway, Source = (int)Lanlanix.Shared.Enums.SourceApp.WebWcf, Status = status,
                     IdShop = IdShop(), IdDeliveryMethod = Address == null ? 0 : Address.IdDeliveryMethod,
                     IdPaymentMethod = PurchaseInfo.CartPaymentMethod == null ? 0 : PurchaseInfo.CartPaymentMethod.IDPaymentMethod,
                     OnBehalf = PurchaseInfo.OnBehalf, CardMask = card?.MaskedNumber(), SubTotal = PurchaseInfo.SubTotal, Taxes = PurchaseInfo.Taxes,
