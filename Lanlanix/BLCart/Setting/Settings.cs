@@ -14,7 +14,7 @@ namespace Lanlanix.BLCart.Setting
         // Monto mínimo de compra para Express
         public static decimal ExpressMinPurchaseAmount
         {
-            get { return decimal.Parse(BLEcommerce.Config.Settings.getConfigValue("ExpressMinPurchaseAmount"), CultureInfo.InvariantCulture); }
+            get { return ConfigDecimal("ExpressMinPurchaseAmount"); }
         }
 
         // Combos de Dokka en el carrito y en el detalle del producto, y la tienda con que se consultan
