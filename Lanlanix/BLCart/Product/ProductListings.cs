@@ -103,9 +103,9 @@ namespace Lanlanix.BLCart.Product
         // Los 10 productos más vistos (ReportType 1) o más vendidos (2), con alguna de las etiquetas (Tags) si vienen
         public static string GetTopProductsJSONV2(string request)
         {
-            var top = JObject.Parse(request);
-            int reportType = (int)top["ReportType"];
-            var tags = top["Tags"] != null && top["Tags"].Type == JTokenType.Array ? top["Tags"].Select(t => ((string)t).ToLower()).ToList() : new List<string>();
+            var data = JObject.Parse(request);
+            int reportType = (int)data["ReportType"];
+            var tags = data["Tags"] != null && data["Tags"].Type == JTokenType.Array ? data["Tags"].Select(t => ((string)t).ToLower()).ToList() : new List<string>();
             if (reportType != 1 && reportType != 2)
                 return "";
             var products = new Product().GetAllActiveProductsAndAttributes()
