@@ -1513,13 +1513,13 @@ namespace WcfLanlanixCart
             try
             {
                 bool success = false;
-                var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-                string lvToken = incommingToken["usertoken"];
-                string lvSource = incommingToken["source"];
-                int lvUserSales;
+                var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                string lvToken = lvHeaders["usertoken"];
+                string lvSource = lvHeaders["source"];
+                int lvNumber;
                 List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
-                if (!int.TryParse(IDClient, out lvUserSales))
+                if (!int.TryParse(IDClient, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -1718,13 +1718,13 @@ namespace WcfLanlanixCart
 
                 List<Lanlanix.BLCart.ReducedProduct.ClientFavoriteProduct> lvProductList
                     = new List<Lanlanix.BLCart.ReducedProduct.ClientFavoriteProduct>();
-                var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-                string lvToken = incommingToken["usertoken"];
-                string lvSource = incommingToken["source"];
-                int lvUserSales;
+                var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                string lvToken = lvHeaders["usertoken"];
+                string lvSource = lvHeaders["source"];
+                int lvNumber;
                 List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
-                if (!int.TryParse(IDClient, out lvUserSales))
+                if (!int.TryParse(IDClient, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -1803,13 +1803,13 @@ namespace WcfLanlanixCart
 
                 List<ClientFavoriteOrder> lvOrdersList = new List<ClientFavoriteOrder>();
 
-                var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-                string lvToken = incommingToken["usertoken"];
-                string lvSource = incommingToken["source"];
-                int lvUserSales;
+                var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                string lvToken = lvHeaders["usertoken"];
+                string lvSource = lvHeaders["source"];
+                int lvNumber;
                 List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
-                if (!int.TryParse(IDClient, out lvUserSales))
+                if (!int.TryParse(IDClient, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -2243,13 +2243,13 @@ namespace WcfLanlanixCart
                 response.Messages = new List<string>() { "OK0001" };
 
                 List<Purchase> lvPurchaseShortList = new List<Purchase>();
-                var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-                string lvToken = incommingToken["usertoken"];
-                string lvSource = incommingToken["source"];
-                int lvUserSales;
+                var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                string lvToken = lvHeaders["usertoken"];
+                string lvSource = lvHeaders["source"];
+                int lvNumber;
                 List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
-                if (!int.TryParse(IDClient, out lvUserSales))
+                if (!int.TryParse(IDClient, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -2328,13 +2328,13 @@ namespace WcfLanlanixCart
                 response.Messages = new List<string>() { "OK0001" };
 
                 string lvPurchaseShortList = "";
-                var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-                string lvToken = incommingToken["usertoken"];
-                string lvSource = incommingToken["source"];
-                int lvUserSales;
+                var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+                string lvToken = lvHeaders["usertoken"];
+                string lvSource = lvHeaders["source"];
+                int lvNumber;
                 List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
-                if (!int.TryParse(idClient, out lvUserSales))
+                if (!int.TryParse(idClient, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -2342,7 +2342,7 @@ namespace WcfLanlanixCart
                     return response;
                 }
 
-                if (!int.TryParse(page, out lvUserSales))
+                if (!int.TryParse(page, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;
@@ -2350,7 +2350,7 @@ namespace WcfLanlanixCart
                     return response;
                 }
 
-                if (!int.TryParse(pageSize, out lvUserSales))
+                if (!int.TryParse(pageSize, out lvNumber))
                 {
                     response.IsValid = false;
                     response.WithErrors = true;

@@ -350,10 +350,10 @@ namespace WcfLanlanixCart
 
                 if (Lanlanix.BLCart.Setting.Settings.ValidateBinsCoupons == "True" && CartObject.PurchaseInfo.GiftCertificateCouponList != null && CartObject.PurchaseInfo.GiftCertificateCouponList.Count > 0)
                 {
-                    string encryptedBin = CartObject.ValidateCardBinCouponsTOKEN(CartInfo.IdCart);
-                    if (encryptedBin != null && encryptedBin != "")
+                    string messageResponse = CartObject.ValidateCardBinCouponsTOKEN(CartInfo.IdCart);
+                    if (messageResponse != null && messageResponse != "")
                     {
-                        response.Messages = new List<string>() { encryptedBin };
+                        response.Messages = new List<string>() { messageResponse };
                         response.Parameters = Lanlanix.Shared.Request.ResponseObject.Serialize<Lanlanix.BLPrilevo.CartProcess.CartCheckoutPrilevo>(CartObject);
                         return response;
                     }

@@ -63,9 +63,9 @@ namespace WcfLanlanixCart
         // Valida el token del usuario (headers usertoken y source) contra el IDClient; retorna el código de error o null
         private static string ValidateUserToken(string pIDClient)
         {
-            var incommingToken = WebOperationContext.Current.IncomingRequest.Headers;
-            string lvToken = incommingToken["usertoken"];
-            string lvSource = incommingToken["source"];
+            var lvHeaders = WebOperationContext.Current.IncomingRequest.Headers;
+            string lvToken = lvHeaders["usertoken"];
+            string lvSource = lvHeaders["source"];
             int lvIDClient;
             List<string> lvSourceList = Settings.SecurityTokenSource.Split(',').ToList();
 
